@@ -1,0 +1,49 @@
+using UnityEngine;
+using EndGamesAPIModels;
+
+public class ApiTester : MonoBehaviour {
+	void OnEnable()
+	{
+		Messenger.AddListener(gameObject, "EndAPI:PreloadComplete", OnUserOptionsLoaded);
+	}
+	
+	void OnUserOptionsLoaded ()
+	{
+		Debug.Log("Testing api");
+		
+		/***************** GET OPTIONS *****************/
+		int id = 87;
+				Option option = null;
+		Messenger<int,Option>
+			.BroadcastToAllListeners("EndAPI:GetOption", ref id, ref option);
+		
+		if(option != null)
+		{
+			Debug.Log("Got Options: " + option.UserValues);
+		}
+		
+		/***************** SET OPTIONS *****************/
+				float value = UserOption.s_ProgressPurchased;
+		int type = 0;
+		Messenger<int, int, float>
+			.BroadcastToAllListeners("EndAPI:SetOption", ref id, ref type, ref value);
+	
+		
+		
+		/***************** GET OPTIONS *****************/
+		Messenger<int,Option>
+			.BroadcastToAllListeners("EndAPI:GetOption", ref id, ref option);
+		
+		if(option != null)
+		{
+			Debug.Log("Got Options: " + option.UserValues);
+		}
+		
+		/***************** HAS OPTIONS *****************/
+				bool outBool = false;
+		Messenger<int, bool>
+			.BroadcastToAllListeners("EndAPI:HasOption", ref id, ref outBool);
+		
+		Debug.Log("Has Option: " + outBool);
+	}
+}

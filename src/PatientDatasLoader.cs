@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class PatientDatasLoader : MonoBehaviour
+{
+	[System.Serializable]
+	public class InitialPatientData
+	{
+		public string m_Name		= "Patient McPatient";
+		public string m_DateOfBirth	= "MM/DD/YYYY";
+		public string m_Gender		= "male";
+	}	
+	
+	public InitialPatientData[]	m_InitialPatientDatas = new InitialPatientData[4];
+	
+	// Methods
+	
+	public void Start()
+	{
+		GameObject	PatientDatasGameObject = PatientDatas.GetPatientDatasGameObject();
+		bool		IsNew = false;
+		Messenger<bool>.Broadcast(PatientDatasGameObject, "PatientDatasGetIsNew", ref IsNew);
+			
+		if (IsNew)
+		{
+			for (int Index = 0; Index < 4; ++Index)
+			{
+				AddInitialPatientData(Index, m_InitialPatientDatas[Index]);
+			}
+		}	
+	}
+	
+	private void AddInitialPatientData(int Index, InitialPatientData NewInitialPatientData)
+	{
+		PatientData NewPatientData = new PatientData(NewInitialPatientData.m_Name, System.DateTime.Parse(NewInitialPatientData.m_DateOfBirth), NewInitialPatientData.m_Gender, string.Empty, -1L);
+		Messenger<int, PatientData>.Broadcast(PatientDatas.GetPatientDatasGameObject(), "SetPatientData", ref	Index, ref NewPatientData);
+	}
+}

@@ -1,0 +1,217 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public static class QuavaVoAPIUtilities
+{
+	private static int s_CurrentNewsID = 0;
+	
+	public enum InvalidButtonBehavior
+	{
+		Hide,
+		Disable
+	}
+	
+	public static void SetControlAlpha( GameObject Control, int Alpha )
+	{
+		if( null != Control )
+		{
+			Alpha = Mathf.Clamp( Alpha, 0, 255 );
+			
+			SpriteRoot[] spriteRoots = Control.GetComponentsInChildren<SpriteRoot>();
+			foreach( SpriteRoot spriteRoot in spriteRoots )
+			{
+				Color newColor = spriteRoot.Color;
+				newColor.a = Utilities.ColorRGBAToScalar( Alpha );
+				spriteRoot.SetColor( newColor );
+			}
+
+			SpriteText[] spriteTexts = Control.GetComponentsInChildren<SpriteText>();
+			foreach( SpriteText spriteText in spriteTexts )
+			{
+				Color newColor = spriteText.Color;
+				newColor.a = Utilities.ColorRGBAToScalar( Alpha );
+				spriteText.SetColor( newColor );
+			}
+		}
+	}
+	
+	public static void HideControl( GameObject Control, bool DoHide )
+	{
+		if( null != Control )
+		{
+			AutoSpriteControlBase[] autoSpriteControlBases = Control.GetComponentsInChildren<AutoSpriteControlBase>();
+			foreach( AutoSpriteControlBase autoSpriteControlBase in autoSpriteControlBases )
+			{
+				autoSpriteControlBase.Hide( DoHide );
+			}	
+
+			SpriteBase[] spriteBases = Control.GetComponentsInChildren<SpriteBase>();
+			foreach( SpriteBase spriteBase in spriteBases )
+			{
+				spriteBase.Hide( DoHide );
+			}
+			
+			SpriteText[] spriteTexts = Control.GetComponentsInChildren<SpriteText>();
+			foreach( SpriteText spriteText in spriteTexts )
+			{
+				spriteText.Hide( DoHide );
+			}
+			
+			SetControlAlpha( Control, DoHide ? 0 : 255 );
+		}
+	}
+	
+	public static void SaveOptions()
+	{
+		Messenger.BroadcastToAllListeners( "EndAPI:SaveUserOptions" );
+	}
+	
+	public static bool GetOption( int OptionID, out QuavaVoAPIModels.Option Option, out bool HasOption )
+	{
+		Option = null;
+		HasOption = false;
+		if( -1 != OptionID )
+		{
+			Messenger<int, QuavaVoAPIModels.Option>.BroadcastToAllListeners( "EndAPI:GetOption", ref OptionID, ref Option );
+			if( null != Option )
+			{
+				Messenger<int, bool>.BroadcastToAllListeners( "EndAPI:HasOption", ref OptionID, ref HasOption );
+				return true;
+			}
+		}
+		return false;
+	}
+	
+	public static bool GetOption( int OptionID, out QuavaVoAPIModels.Option Option )
+	{
+		bool HasOption = false;
+		return GetOption( OptionID, out Option, out HasOption );
+	}
+
+	public static bool GetHasOption( int OptionID, out QuavaVoAPIModels.Option Option )
+	{
+		bool HasOption = false;
+		if( GetOption( OptionID, out Option, out HasOption ) &&
+			null != Option &&
+			HasOption )
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public static bool GetHasOption( int OptionID )
+	{
+		QuavaVoAPIModels.Option Option = null;
+		return GetHasOption( OptionID, out Option );
+	}
+	
+	public static bool GetCanUseOption( int OptionID, string ConditionCheckMessage, out QuavaVoAPIModels.Option Option )
+	{
+		if( !GetHasOption( OptionID, out Option ) )
+		{
+			return false;
+		}
+		
+		if( ConditionCheckMessage != string.Empty )
+		{
+			bool conditionCheckResult = false;
+			if( Messenger<bool>.BroadcastToAllListeners( ConditionCheckMessage, ref conditionCheckResult ) && !conditionCheckResult )
+			{
+				return false;
+			}
+		}
+		
+		return true;
+	}
+
+	public static bool GetCanUseOption( int OptionID, string ConditionCheckMessage )
+	{
+		QuavaVoAPIModels.Option Option = null;
+		return GetCanUseOption( OptionID, ConditionCheckMessage, out Option );
+	}
+	
+	public static void SetOptionProgress( int OptionID, float OptionProgress )
+	{
+		QuavaVoAPIModels.Option Option = null;
+		GetOption( OptionID, out Option );
+		
+		if( null != Option )
+		{
+			int OptionValueID = -1;
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			Messenger<int, float>.BroadcastToAllListeners( "OptionProgressSet", ref OptionID, ref OptionProgress );
+		}
+	}
+	
+	public static void IncrementOptionCount( int OptionID )
+	{
+		QuavaVoAPIModels.Option Option = null;
+		GetOption( OptionID, out Option );
+		
+		if( null != Option )
+		{
+			int OptionValueID = -1;
+			float OptionProgress = QuavaVoAPIModels.UserOption.s_ProgressPurchased;
+			
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			
+			int OptionCount = Option.UserValues.Count;
+			Messenger<int, int>.BroadcastToAllListeners( "OptionCountIncremented", ref OptionID, ref OptionCount );
+		}
+	}
+	
+	public static void DecrementOptionCount( int OptionID )
+	{
+		QuavaVoAPIModels.Option Option = null;
+		GetOption( OptionID, out Option );
+		
+		if( null != Option )
+		{
+			int OptionValueID = -1;
+			float OptionProgress = QuavaVoAPIModels.UserOption.s_ProgressUsed;
+			
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			
+			int OptionCount = Option.UserValues.Count;
+			Messenger<int, int>.BroadcastToAllListeners( "OptionCountDecremented", ref OptionID, ref OptionCount );
+		}
+	}
+	
+	public static void GetNewsCount( out int NewsCount )
+	{
+		List<QuavaVoAPIModels.NewsItem> NewsItems = new List<QuavaVoAPIModels.NewsItem>();
+		Messenger<List<QuavaVoAPIModels.NewsItem>>.BroadcastToAllListeners( "EndAPI:GetAllNews", ref NewsItems );
+		NewsCount = NewsItems.Count;
+	}
+
+	public static void GetCurrentNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
+	{
+		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
+		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetCurrentNews", ref s_CurrentNewsID, ref newsItem );
+		NewsID = newsItem.NewsID;
+		NewsSubject = newsItem.Subject;
+		NewsBody = newsItem.Body;
+		NewsExtra = newsItem.Extra;
+	}
+	
+	public static void GetNextNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
+	{
+		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
+		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetNextNews", ref s_CurrentNewsID, ref newsItem );
+		NewsID = newsItem.NewsID;
+		NewsSubject = newsItem.Subject;
+		NewsBody = newsItem.Body;
+		NewsExtra = newsItem.Extra;
+	}
+	
+	public static void GetPreviousNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
+	{
+		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
+		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetPreviousNews", ref s_CurrentNewsID, ref newsItem );
+		NewsID = newsItem.NewsID;
+		NewsSubject = newsItem.Subject;
+		NewsBody = newsItem.Body;
+		NewsExtra = newsItem.Extra;
+	}
+}

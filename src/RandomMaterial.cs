@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class RandomMaterial : MonoBehaviour
+{
+	public	int			_elementNumber	= 0;
+	public	Material[]	_materials ;
+	
+	void Awake()
+	{
+		Renderer renderer = GetComponent<Renderer>();
+		
+		if ( null == renderer || null == _materials || 0 == _materials.Length || _elementNumber >= renderer.materials.Length)
+		{
+			return;
+		}
+		
+		int	index = Random.Range ( 0, _materials.Length);
+		
+		if ( null == _materials[index] )
+		{
+			return;
+		}
+		
+		Material[]	ma = renderer.materials;
+		ma[_elementNumber] = _materials[index];
+		renderer.materials = ma;
+	}
+}
