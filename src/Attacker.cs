@@ -11,7 +11,7 @@ using System;
 using UnityEngine;
 
 [RequireComponent( typeof( SphereCollider ) )]
-public class Attacker : QuavaVoSwarmItemBase
+public class Attacker : EndGamesSwarmItemBase
 {
 	[System.Serializable]
 	public class AttackInfo

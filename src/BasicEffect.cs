@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent( typeof( AudioEmitter ) )]
-public class BasicEffect : QuavaVoSwarmItemBase
+public class BasicEffect : EndGamesSwarmItemBase
 {
 	private static int s_AnimClipSeed = 0;
 
@@ -617,7 +617,7 @@ public class BasicEffect : QuavaVoSwarmItemBase
 				m_AnimationComponent = null;
 			}
 			
-			Utilities.DestroyGameObject( GetQuavaVoSwarmItem() );
+			Utilities.DestroyGameObject( GetEndGamesSwarmItem() );
 		}
 	}
 

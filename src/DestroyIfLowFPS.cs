@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class DestroyIfLowFPS : QuavaVoSwarmItemBase
+public class DestroyIfLowFPS : EndGamesSwarmItemBase
 {
 	public float m_MinFPSRequired = 15.0f;
 
@@ -56,7 +56,7 @@ public class DestroyIfLowFPS : QuavaVoSwarmItemBase
 		// Destroy this gameobject/zone if our FPS are too low
 		if( FPSMonitor.GetFPSMonitor().GetFPS() < m_MinFPSRequired )
 		{
-			Utilities.DestroyGameObject( GetQuavaVoSwarmItem() );
+			Utilities.DestroyGameObject( GetEndGamesSwarmItem() );
 		}
 	}
 	

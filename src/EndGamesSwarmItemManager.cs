@@ -52,6 +52,10 @@ public class EndGamesSwarmItemManager : SwarmItemManager
 	private static EndGamesSwarmItemManager s_Instance = null;
 	/// \}
 	
+	/// Whether the items have been set up, and whether they are being set up now
+	private bool m_IsInitialized = false;
+	private bool m_IsInitializing = false;
+	
 	public void Awake()
 	{
 	}

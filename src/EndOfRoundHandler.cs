@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using QuavaVoAPIModels;
+using EndGamesAPIModels;
 
 public class EndOfRoundHandler : MonoBehaviour
 {
@@ -155,8 +155,8 @@ public class EndOfRoundHandler : MonoBehaviour
 				m_ScoreSpriteText.Text = string.Format( m_ScoreSpriteTextOriginalText, m_HealthStats.m_Score );
 			}
 			
-			QuavaVoAPIUtilities.SetOptionProgress( GameConstants.s_PatientOrganHealthOptionIDs[ m_HealthStats.m_PatientIndex, (int)m_HealthStats.m_OrganIndex ], m_HealthStats.m_HealthRatio );
-			QuavaVoAPIUtilities.SaveOptions();
+			EndGamesAPIUtilities.SetOptionProgress( GameConstants.s_PatientOrganHealthOptionIDs[ m_HealthStats.m_PatientIndex, (int)m_HealthStats.m_OrganIndex ], m_HealthStats.m_HealthRatio );
+			EndGamesAPIUtilities.SaveOptions();
 		}
 	}
 	
@@ -174,7 +174,7 @@ public class EndOfRoundHandler : MonoBehaviour
 				
 				Dictionary<string, string> actionValues = new Dictionary<string, string>();
 				actionValues.Add( "message", "I just cleaned " + Patient.m_Name + "'s " + OrganName + " with a score of " + m_HealthStats.m_Score + " in Microwarriors!" );
-				actionValues.Add( "organ", QuavaVoAPI.GetApiHost() + "OpenGraph?gID=5&gAct=organ&id=" + m_HealthStats.m_OrganIndex.ToString() );
+				actionValues.Add( "organ", EndGamesAPI.GetApiHost() + "OpenGraph?gID=5&gAct=organ&id=" + m_HealthStats.m_OrganIndex.ToString() );
 				actionValues.Add( "organ_name", OrganName );
 				if( Patient.m_FacebookID != -1 )
 				{

@@ -1,6 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
-using QuavaVoAPIModels;
+using EndGamesAPIModels;
 
 public class EndOfRoundListener : PopulationCounter
 {

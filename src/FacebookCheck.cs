@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using QuavaVoAPIModels;
+using EndGamesAPIModels;
 
 public class FacebookCheck : MonoBehaviour
 {
@@ -33,18 +33,18 @@ public class FacebookCheck : MonoBehaviour
 		if( !SocialNetworkInterface.IsLoggedInToFacebook )
 		{
 			DateTime LastFacebookConnectPromptShowtime = default( DateTime );
-			Messenger<DateTime>.Broadcast( QuavaVoAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileGetLastFacebookConnectPromptShowtime", ref LastFacebookConnectPromptShowtime );
+			Messenger<DateTime>.Broadcast( EndGamesAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileGetLastFacebookConnectPromptShowtime", ref LastFacebookConnectPromptShowtime );
 			if( ( DateTime.Now - LastFacebookConnectPromptShowtime ).Days > m_DaysToCheck )
 			{
 				DateTime Now = DateTime.Now;
-				Messenger<DateTime>.Broadcast( QuavaVoAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileSetLastFacebookConnectPromptShowtime", ref Now );
+				Messenger<DateTime>.Broadcast( EndGamesAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileSetLastFacebookConnectPromptShowtime", ref Now );
 				Messenger.BroadcastToAllListeners( "FacebookPromptConnect" );
 			}
 		}
 		else
 		{
 			DateTime Now = DateTime.Now;
-			Messenger<DateTime>.Broadcast( QuavaVoAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileSetLastFacebookConnectPromptShowtime", ref Now );
+			Messenger<DateTime>.Broadcast( EndGamesAPIPlayerProfile.GetPlayerProfileGameObject(), "PlayerProfileSetLastFacebookConnectPromptShowtime", ref Now );
 			Messenger.BroadcastToAllListeners( "FacebookConnect" );
 		}
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using JsonFx.Json;
-using QuavaVoAPIModels;
+using EndGamesAPIModels;
 
 public class FacebookConnect : MonoBehaviour
 {

@@ -49,16 +49,16 @@ private static event Action<string> _purchaseFailedEvent;
 		if( _IAPItemsFound)
 			return;
 		
-		Dictionary<int, QuavaVoAPIModels.Option> options = null;
-		Messenger<Dictionary<int, QuavaVoAPIModels.Option>>.BroadcastToAllListeners("EndAPI:GetAllOptions", ref options);
+		Dictionary<int, EndGamesAPIModels.Option> options = null;
+		Messenger<Dictionary<int, EndGamesAPIModels.Option>>.BroadcastToAllListeners("EndAPI:GetAllOptions", ref options);
 		if(options != null && options.Count > 0)
 		{
 			List<string> SKUs = new List<string>();
-			foreach(QuavaVoAPIModels.Option x in options.Values)
+			foreach(EndGamesAPIModels.Option x in options.Values)
 			{
 				if(x.IapCost > 0)
 				{
-					SKUs.Add(QuavaVoAPI.GetIAPPrefix() + x.OptionID);
+					SKUs.Add(EndGamesAPI.GetIAPPrefix() + x.OptionID);
 				}
 			}
 			

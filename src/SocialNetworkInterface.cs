@@ -270,7 +270,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
             gender = string.Copy(hash["gender"] as string);
         }
         
-        Messenger<long, string, string>.BroadcastToAllListeners("FacebookReceivedFriendExtraInfoSuccess", id, birthday, gender);
+        Messenger<long, string, string>.BroadcastToAllListeners("FacebookReceivedFriendExtraInfoSuccess", ref id, ref birthday, ref gender);
     }
     
     private static void OnGetFriendExtraInfoFailure(string error)
@@ -494,7 +494,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
             SendFacebookFriendsError();
         }
         
-        Messenger<string>.BroadcastToAllListeners("FacebookLoginFailed", error);
+        Messenger<string>.BroadcastToAllListeners("FacebookLoginFailed", ref error);
     }
     
     private void OnFacebookWebLogin(string accessToken)
@@ -543,7 +543,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
     private static void OnFacebookPostSuccess(string querystring)
     {
         bool result = true;
-        Messenger<bool>.BroadcastToAllListeners("OnFacebookPost", result);
+        Messenger<bool>.BroadcastToAllListeners("OnFacebookPost", ref result);
 		SocialNetworkingManager.facebookDialogCompletedWithUrl -= OnFacebookPostSuccess;
 		
 		FacebookAndroidManager.dialogDidSucceedEvent -= OnFacebookPostSuccess;
@@ -579,7 +579,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
             resultFriends[i].Name = ParseStringForUnicodeTags(resultFriends[i].Name);
         }
         
-        Messenger<FacebookFriend[]>.BroadcastToAllListeners("OnFacebookReceivedFriends", resultFriends);
+        Messenger<FacebookFriend[]>.BroadcastToAllListeners("OnFacebookReceivedFriends", ref resultFriends);
     }
     
     private static string ParseStringForUnicodeTags(string text)
@@ -626,7 +626,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
     private static void SendFacebookFriendsError()
     {
         FacebookFriend[] friends = new FacebookFriend[0];
-        Messenger<FacebookFriend[]>.BroadcastToAllListeners("OnFacebookReceivedFriends", friends);
+        Messenger<FacebookFriend[]>.BroadcastToAllListeners("OnFacebookReceivedFriends", ref friends);
     }
 #endregion
     

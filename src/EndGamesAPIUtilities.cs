@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public static class QuavaVoAPIUtilities
+public static class EndGamesAPIUtilities
 {
 	private static int s_CurrentNewsID = 0;
 	
@@ -66,13 +66,13 @@ public static class QuavaVoAPIUtilities
 		Messenger.BroadcastToAllListeners( "EndAPI:SaveUserOptions" );
 	}
 	
-	public static bool GetOption( int OptionID, out QuavaVoAPIModels.Option Option, out bool HasOption )
+	public static bool GetOption( int OptionID, out EndGamesAPIModels.Option Option, out bool HasOption )
 	{
 		Option = null;
 		HasOption = false;
 		if( -1 != OptionID )
 		{
-			Messenger<int, QuavaVoAPIModels.Option>.BroadcastToAllListeners( "EndAPI:GetOption", ref OptionID, ref Option );
+			Messenger<int, EndGamesAPIModels.Option>.BroadcastToAllListeners( "EndAPI:GetOption", ref OptionID, ref Option );
 			if( null != Option )
 			{
 				Messenger<int, bool>.BroadcastToAllListeners( "EndAPI:HasOption", ref OptionID, ref HasOption );
@@ -82,13 +82,13 @@ public static class QuavaVoAPIUtilities
 		return false;
 	}
 	
-	public static bool GetOption( int OptionID, out QuavaVoAPIModels.Option Option )
+	public static bool GetOption( int OptionID, out EndGamesAPIModels.Option Option )
 	{
 		bool HasOption = false;
 		return GetOption( OptionID, out Option, out HasOption );
 	}
 
-	public static bool GetHasOption( int OptionID, out QuavaVoAPIModels.Option Option )
+	public static bool GetHasOption( int OptionID, out EndGamesAPIModels.Option Option )
 	{
 		bool HasOption = false;
 		if( GetOption( OptionID, out Option, out HasOption ) &&
@@ -102,11 +102,11 @@ public static class QuavaVoAPIUtilities
 
 	public static bool GetHasOption( int OptionID )
 	{
-		QuavaVoAPIModels.Option Option = null;
+		EndGamesAPIModels.Option Option = null;
 		return GetHasOption( OptionID, out Option );
 	}
 	
-	public static bool GetCanUseOption( int OptionID, string ConditionCheckMessage, out QuavaVoAPIModels.Option Option )
+	public static bool GetCanUseOption( int OptionID, string ConditionCheckMessage, out EndGamesAPIModels.Option Option )
 	{
 		if( !GetHasOption( OptionID, out Option ) )
 		{
@@ -127,13 +127,13 @@ public static class QuavaVoAPIUtilities
 
 	public static bool GetCanUseOption( int OptionID, string ConditionCheckMessage )
 	{
-		QuavaVoAPIModels.Option Option = null;
+		EndGamesAPIModels.Option Option = null;
 		return GetCanUseOption( OptionID, ConditionCheckMessage, out Option );
 	}
 	
 	public static void SetOptionProgress( int OptionID, float OptionProgress )
 	{
-		QuavaVoAPIModels.Option Option = null;
+		EndGamesAPIModels.Option Option = null;
 		GetOption( OptionID, out Option );
 		
 		if( null != Option )
@@ -146,13 +146,13 @@ public static class QuavaVoAPIUtilities
 	
 	public static void IncrementOptionCount( int OptionID )
 	{
-		QuavaVoAPIModels.Option Option = null;
+		EndGamesAPIModels.Option Option = null;
 		GetOption( OptionID, out Option );
 		
 		if( null != Option )
 		{
 			int OptionValueID = -1;
-			float OptionProgress = QuavaVoAPIModels.UserOption.s_ProgressPurchased;
+			float OptionProgress = EndGamesAPIModels.UserOption.s_ProgressPurchased;
 			
 			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
 			
@@ -163,13 +163,13 @@ public static class QuavaVoAPIUtilities
 	
 	public static void DecrementOptionCount( int OptionID )
 	{
-		QuavaVoAPIModels.Option Option = null;
+		EndGamesAPIModels.Option Option = null;
 		GetOption( OptionID, out Option );
 		
 		if( null != Option )
 		{
 			int OptionValueID = -1;
-			float OptionProgress = QuavaVoAPIModels.UserOption.s_ProgressUsed;
+			float OptionProgress = EndGamesAPIModels.UserOption.s_ProgressUsed;
 			
 			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
 			
@@ -180,15 +180,15 @@ public static class QuavaVoAPIUtilities
 	
 	public static void GetNewsCount( out int NewsCount )
 	{
-		List<QuavaVoAPIModels.NewsItem> NewsItems = new List<QuavaVoAPIModels.NewsItem>();
-		Messenger<List<QuavaVoAPIModels.NewsItem>>.BroadcastToAllListeners( "EndAPI:GetAllNews", ref NewsItems );
+		List<EndGamesAPIModels.NewsItem> NewsItems = new List<EndGamesAPIModels.NewsItem>();
+		Messenger<List<EndGamesAPIModels.NewsItem>>.BroadcastToAllListeners( "EndAPI:GetAllNews", ref NewsItems );
 		NewsCount = NewsItems.Count;
 	}
 
 	public static void GetCurrentNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
 	{
-		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
-		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetCurrentNews", ref s_CurrentNewsID, ref newsItem );
+		EndGamesAPIModels.NewsItem newsItem = new EndGamesAPIModels.NewsItem();
+		Messenger<int, EndGamesAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetCurrentNews", ref s_CurrentNewsID, ref newsItem );
 		NewsID = newsItem.NewsID;
 		NewsSubject = newsItem.Subject;
 		NewsBody = newsItem.Body;
@@ -197,8 +197,8 @@ public static class QuavaVoAPIUtilities
 	
 	public static void GetNextNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
 	{
-		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
-		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetNextNews", ref s_CurrentNewsID, ref newsItem );
+		EndGamesAPIModels.NewsItem newsItem = new EndGamesAPIModels.NewsItem();
+		Messenger<int, EndGamesAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetNextNews", ref s_CurrentNewsID, ref newsItem );
 		NewsID = newsItem.NewsID;
 		NewsSubject = newsItem.Subject;
 		NewsBody = newsItem.Body;
@@ -207,8 +207,8 @@ public static class QuavaVoAPIUtilities
 	
 	public static void GetPreviousNews( out int NewsID, out string NewsSubject, out string NewsBody, out string NewsExtra )
 	{
-		QuavaVoAPIModels.NewsItem newsItem = new QuavaVoAPIModels.NewsItem();
-		Messenger<int, QuavaVoAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetPreviousNews", ref s_CurrentNewsID, ref newsItem );
+		EndGamesAPIModels.NewsItem newsItem = new EndGamesAPIModels.NewsItem();
+		Messenger<int, EndGamesAPIModels.NewsItem>.BroadcastToAllListeners( "EndAPI:GetPreviousNews", ref s_CurrentNewsID, ref newsItem );
 		NewsID = newsItem.NewsID;
 		NewsSubject = newsItem.Subject;
 		NewsBody = newsItem.Body;

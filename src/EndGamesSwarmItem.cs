@@ -1,18 +1,18 @@
 using UnityEngine;
 
 [RequireComponent( typeof( PrefabPointer ) )]
-public class QuavaVoSwarmItem : SwarmItem
+public class EndGamesSwarmItem : SwarmItem
 {
 	public static float s_MinInactiveTime = 0.2f; // In seconds
 	
 	protected PrefabPointer	m_PrefabPointer;
 	
-	private QuavaVoSwarmItemBase[] m_QuavaVoSwarmItemBases;
+	private EndGamesSwarmItemBase[] m_EndGamesSwarmItemBases;
 	private float m_TimeLastWentInactive;
 	private TrailRenderer[] m_TrailRenderers;
 	private float[] m_TrailRendererTimes;
 	private ParticleEmitter[] m_ParticleEmitters;
-	private QuavaVoSwarmItemManager.PopulationGroup	m_PopulationGroup;
+	private EndGamesSwarmItemManager.PopulationGroup	m_PopulationGroup;
 	private bool	m_HasPopulationGroup;
 
 	//
@@ -36,7 +36,7 @@ public class QuavaVoSwarmItem : SwarmItem
 		
 		m_ParticleEmitters = gameObject.GetComponentsInChildren< ParticleEmitter >();
 		
-		m_QuavaVoSwarmItemBases = gameObject.GetComponentsInChildren< QuavaVoSwarmItemBase >();
+		m_EndGamesSwarmItemBases = gameObject.GetComponentsInChildren< EndGamesSwarmItemBase >();
 	}
 
 	public PrefabPointer GetPrefabPointer()
@@ -59,7 +59,7 @@ public class QuavaVoSwarmItem : SwarmItem
 		return false;
 	}
 
-	public QuavaVoSwarmItemManager.PopulationGroup	GetPopulationGroup()
+	public EndGamesSwarmItemManager.PopulationGroup	GetPopulationGroup()
 	{
 		if( m_HasPopulationGroup )
 		{
@@ -69,7 +69,7 @@ public class QuavaVoSwarmItem : SwarmItem
 		return null;
 	}
 	
-	public void SetPopulationGroup( QuavaVoSwarmItemManager.PopulationGroup PopulationGroup )
+	public void SetPopulationGroup( EndGamesSwarmItemManager.PopulationGroup PopulationGroup )
 	{
 		m_PopulationGroup = PopulationGroup;
 		m_HasPopulationGroup = null != PopulationGroup;
@@ -84,15 +84,15 @@ public class QuavaVoSwarmItem : SwarmItem
 
 	protected override void OnPreStateChange( STATE NewState )
 	{
-		if( !QuavaVoSwarmItemManager.GetInstance().GetIsInitializing() )
+		if( !EndGamesSwarmItemManager.GetInstance().GetIsInitializing() )
 		{
 			if( NewState == STATE.INACTIVE )
 			{
 				// Send out the OnSwarmItemDeactivated message to any child
-				// QuavaVoSwarmItemBase classes
-				foreach( QuavaVoSwarmItemBase QuavaVoSwarmItemBaseForSend in m_QuavaVoSwarmItemBases )
+				// EndGamesSwarmItemBase classes
+				foreach( EndGamesSwarmItemBase EndGamesSwarmItemBaseForSend in m_EndGamesSwarmItemBases )
 				{
-					QuavaVoSwarmItemBaseForSend.OnSwarmItemDeactivated();
+					EndGamesSwarmItemBaseForSend.OnSwarmItemDeactivated();
 				}
 			}
 		}
@@ -102,7 +102,7 @@ public class QuavaVoSwarmItem : SwarmItem
 
 	protected override void OnStateChange( STATE NewState )
 	{
-		if( !QuavaVoSwarmItemManager.GetInstance().GetIsInitializing() )
+		if( !EndGamesSwarmItemManager.GetInstance().GetIsInitializing() )
 		{
 			if( NewState == STATE.WAITING_TO_BE_ACTIVATED )
 			{
@@ -110,17 +110,17 @@ public class QuavaVoSwarmItem : SwarmItem
 				RestoreTrailRenderers();
 				
 				// Send out the OnSwarmItemActivated message to any child
-				// QuavaVoSwarmItemBase classes
-				foreach( QuavaVoSwarmItemBase QuavaVoSwarmItemBaseForSend in m_QuavaVoSwarmItemBases )
+				// EndGamesSwarmItemBase classes
+				foreach( EndGamesSwarmItemBase EndGamesSwarmItemBaseForSend in m_EndGamesSwarmItemBases )
 				{
-					QuavaVoSwarmItemBaseForSend.OnSwarmItemActivated();
+					EndGamesSwarmItemBaseForSend.OnSwarmItemActivated();
 				}
 
 				// Send out the OnSwarmItemPostActivated message to any child
-				// QuavaVoSwarmItemBase classes
-				foreach( QuavaVoSwarmItemBase QuavaVoSwarmItemBaseForSend in m_QuavaVoSwarmItemBases )
+				// EndGamesSwarmItemBase classes
+				foreach( EndGamesSwarmItemBase EndGamesSwarmItemBaseForSend in m_EndGamesSwarmItemBases )
 				{
-					QuavaVoSwarmItemBaseForSend.OnSwarmItemPostActivated();
+					EndGamesSwarmItemBaseForSend.OnSwarmItemPostActivated();
 				}
 			}
 			else if( NewState == STATE.INACTIVE )

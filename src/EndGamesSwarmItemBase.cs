@@ -1,7 +1,7 @@
 using UnityEngine;
 
-[RequireComponent( typeof( QuavaVoSwarmItem ) )]
-public abstract class QuavaVoSwarmItemBase : MonoBehaviour
+[RequireComponent( typeof( EndGamesSwarmItem ) )]
+public abstract class EndGamesSwarmItemBase : MonoBehaviour
 {
 	public bool	m_PersistentMessageHandlers = true; // Is, whether we wish to handle messages when our object is not active
 	
@@ -9,7 +9,7 @@ public abstract class QuavaVoSwarmItemBase : MonoBehaviour
 	// callers to RegisterMessageHandlers
 	protected bool	m_AreMessageHandlersRegistered = false;
 	
-	protected QuavaVoSwarmItem	m_QuavaVoSwarmItem;
+	protected EndGamesSwarmItem	m_EndGamesSwarmItem;
 
 	//
 	// Public methods
@@ -18,7 +18,7 @@ public abstract class QuavaVoSwarmItemBase : MonoBehaviour
 	#region public region
 	public virtual void Awake()
 	{
-		m_QuavaVoSwarmItem = gameObject.GetComponent< QuavaVoSwarmItem >();
+		m_EndGamesSwarmItem = gameObject.GetComponent< EndGamesSwarmItem >();
 	}
 
 	public virtual void Start()
@@ -43,14 +43,14 @@ public abstract class QuavaVoSwarmItemBase : MonoBehaviour
 		RegisterMessageHandlers( false );
 	}
 	
-	public QuavaVoSwarmItem GetQuavaVoSwarmItem()
+	public EndGamesSwarmItem GetEndGamesSwarmItem()
 	{
-		if( null == m_QuavaVoSwarmItem )
+		if( null == m_EndGamesSwarmItem )
 		{
-			m_QuavaVoSwarmItem = gameObject.GetComponent< QuavaVoSwarmItem >();
+			m_EndGamesSwarmItem = gameObject.GetComponent< EndGamesSwarmItem >();
 		}
 		
-		return m_QuavaVoSwarmItem;
+		return m_EndGamesSwarmItem;
 	}
 
 	public virtual void OnSwarmItemActivated()

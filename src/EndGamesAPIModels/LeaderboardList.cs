@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace EndGamesAPIModels
+{
+	public class LeaderboardList : EndApiResponse
+	{
+		public List<LeaderboardItem> LeaderboardItems;
+	}
+}

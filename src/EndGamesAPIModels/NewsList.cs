@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace EndGamesAPIModels
+{
+	public class NewsList : EndApiResponse
+	{
+		public List<NewsItem> NewsItems;
+	}
+}

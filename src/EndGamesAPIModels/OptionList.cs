@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace EndGamesAPIModels
+{
+	public class OptionList : EndApiResponse
+	{
+		public List<Option> Options;
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace EndGamesAPIModels
+{
+	public class UserOptionList : EndApiResponse
+	{
+		public List<UserOption> UserOptions;
+	}
+}

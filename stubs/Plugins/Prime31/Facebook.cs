@@ -1,0 +1,191 @@
+// Stand-in of Prime31's Facebook plug-ins: FacebookAndroid and FacebookAndroidManager on Android,
+// and the iOS ones that the game names (FacebookBinding, SocialNetworkingManager), which do nothing
+// here. There is no Facebook to reach: the host hands in an account (the example's --facebook
+// file), a JSON object that maps the graph paths the game asks for ("me", "me/friends", a friend's
+// id) to their answers, with an optional "access_token". Logging in succeeds only with an account;
+// graph GETs answer from it; posts and dialogs are printed and succeed.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class FacebookAndroid
+{
+	private static Hashtable s_Account;
+	private static bool s_IsSessionValid;
+
+	/// The host's Facebook account: the JSON text of its graph answers, or null for none.
+	public static void setAccount(string AccountJson)
+	{
+		s_Account = (null != AccountJson) ? MiniJSON.jsonDecode(AccountJson) as Hashtable : null;
+	}
+
+	public static void init(string AppID)
+	{
+		Debug.Log("Facebook: init " + AppID);
+	}
+
+	public static bool isSessionValid()
+	{
+		return s_IsSessionValid;
+	}
+
+	public static void extendAccessToken()
+	{
+	}
+
+	public static string getSessionToken()
+	{
+		return (s_IsSessionValid && s_Account.ContainsKey("access_token")) ? (string)s_Account["access_token"] : string.Empty;
+	}
+
+	public static void showLoginDialog()
+	{
+		showLoginDialog(new string[0]);
+	}
+
+	public static void showLoginDialog(string[] Permissions)
+	{
+		if (null == s_Account)
+		{
+			FacebookAndroidManager.authDidFail("No Facebook account on this device.");
+			return;
+		}
+		s_IsSessionValid = true;
+		FacebookAndroidManager.authDidSucceed();
+	}
+
+	public static void logout()
+	{
+		s_IsSessionValid = false;
+	}
+
+	public static void graphRequest(string GraphPath, string HttpMethod, Dictionary<string, string> Parameters)
+	{
+		if (!s_IsSessionValid)
+		{
+			FacebookAndroidManager.graphRequestDidFail("Not logged in.");
+		}
+		else if ("POST" == HttpMethod)
+		{
+			Debug.Log("Facebook: POST " + GraphPath + " " + MiniJSON.jsonEncode(new Hashtable(Parameters)));
+			Hashtable Answer = new Hashtable();
+			Answer["id"] = Guid.NewGuid().ToString("N");
+			FacebookAndroidManager.graphRequestDidSucceed(Answer);
+		}
+		else if (s_Account.ContainsKey(GraphPath))
+		{
+			FacebookAndroidManager.graphRequestDidSucceed(s_Account[GraphPath]);
+		}
+		else
+		{
+			FacebookAndroidManager.graphRequestDidFail("Unknown path " + GraphPath);
+		}
+	}
+
+	public static void showPostMessageDialog()
+	{
+		showDialog("feed", new Dictionary<string, string>());
+	}
+
+	public static void showPostMessageDialogWithOptions(string Link, string LinkName, string LinkToImage, string Caption)
+	{
+		Dictionary<string, string> Options = new Dictionary<string, string>();
+		Options["link"] = Link;
+		Options["name"] = LinkName;
+		Options["picture"] = LinkToImage;
+		Options["caption"] = Caption;
+		showDialog("feed", Options);
+	}
+
+	public static void postImage(byte[] Image, string Caption)
+	{
+		Debug.Log("Facebook: image " + Caption);
+	}
+
+	public static void showDialog(string DialogType, Dictionary<string, string> Options)
+	{
+		Debug.Log("Facebook: dialog " + DialogType + " " + MiniJSON.jsonEncode(new Hashtable(Options)));
+		FacebookAndroidManager.dialogDidSucceed("post_id=" + Guid.NewGuid().ToString("N"));
+	}
+}
+
+public class FacebookAndroidManager
+{
+	public static event Action authDidSucceedEvent;
+	public static event Action<string> authDidFailEvent;
+	public static event Action<object> graphRequestDidSucceedEvent;
+	public static event Action<string> graphRequestDidFailEvent;
+	public static event Action<string> dialogDidSucceedEvent;
+
+	public static void authDidSucceed()
+	{
+		if (null != authDidSucceedEvent)
+		{
+			authDidSucceedEvent();
+		}
+	}
+
+	public static void authDidFail(string Error)
+	{
+		if (null != authDidFailEvent)
+		{
+			authDidFailEvent(Error);
+		}
+	}
+
+	public static void graphRequestDidSucceed(object Result)
+	{
+		if (null != graphRequestDidSucceedEvent)
+		{
+			graphRequestDidSucceedEvent(Result);
+		}
+	}
+
+	public static void graphRequestDidFail(string Error)
+	{
+		if (null != graphRequestDidFailEvent)
+		{
+			graphRequestDidFailEvent(Error);
+		}
+	}
+
+	public static void dialogDidSucceed(string Url)
+	{
+		if (null != dialogDidSucceedEvent)
+		{
+			dialogDidSucceedEvent(Url);
+		}
+	}
+}
+
+public class SocialNetworkingManager
+{
+	public static event Action facebookLogin;
+	public static event Action<string> facebookLoginFailed;
+	public static event Action<object> facebookReceivedCustomRequest;
+	public static event Action<string> facebookCustomRequestFailed;
+	public static event Action<string> facebookDialogCompletedWithUrl;
+	public static event Action<DateTime> facebookDidExtendTokenEvent;
+}
+
+public class FacebookBinding
+{
+	public static void init(string AppID) { }
+	public static bool isLoggedIn() { return false; }
+	public static void extendAccessToken() { }
+	public static string getFacebookAccessToken() { return string.Empty; }
+	public static void login() { }
+	public static void loginWithRequestedPermissions(string[] Permissions) { }
+	public static void logout() { }
+	public static void getLoggedinUsersName() { }
+	public static void postMessage(string Message) { }
+	public static void postMessageWithLink(string Message, string Link, string LinkName) { }
+	public static void postMessageWithLinkAndLinkToImage(string Message, string Link, string LinkName, string LinkToImage, string Caption) { }
+	public static void postImage(string PathToImage, string Caption) { }
+	public static void getFriends() { }
+	public static void showPostMessageDialog() { }
+	public static void showPostMessageDialogWithOptions(string Link, string LinkName, string LinkToImage, string Caption) { }
+	public static void showDialog(string DialogType, Dictionary<string, string> Options) { }
+	public static void graphRequest(string GraphPath, string HttpMethod, Hashtable Parameters) { }
+}
