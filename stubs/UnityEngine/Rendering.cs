@@ -362,9 +362,10 @@ namespace UnityEngine
 			if (!m_AutoPlayDone)
 			{
 				m_AutoPlayDone = true;
-				if (playAutomatically)
+				AnimationState Default = null != (object)clip ? this[clip.name] : null;
+				if (playAutomatically && null != Default)
 				{
-					Play();
+					Default.enabled = true;
 				}
 			}
 			foreach (AnimationState State in m_States.ToArray())

@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.AspNetCore.Builder;
+
+// Runs the example, the program's start, as a process: the commands go to its standard input and
+// its printed lines come back.
+public sealed class Game : IDisposable
+{
+	public readonly string Prefs = Path.Combine(Path.GetTempPath(), "microwarriors-" + Guid.NewGuid().ToString("N") + ".json");
+
+	public string Run(string Commands, params string[] Settings)
+	{
+		ProcessStartInfo Start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+		Start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Example.dll"));
+		foreach (string Setting in Settings.Concat(new[] { "--prefs", Prefs }))
+		{
+			Start.ArgumentList.Add(Setting);
+		}
+		using (Process Example = Process.Start(Start))
+		{
+			Example.StandardInput.Write(Commands.Replace(";", "\n") + "\nquit\n");
+			Example.StandardInput.Close();
+			string Output = Example.StandardOutput.ReadToEnd() + Example.StandardError.ReadToEnd();
+			Example.WaitForExit();
+			return Output;
+		}
+	}
+
+	public void Dispose()
+	{
+		File.Delete(Prefs);
+	}
+}
+
+// The API server stand-in, on a free loopback port, for as long as a test holds it.
+public sealed class Api : IDisposable
+{
+	public readonly string Url;
+	private readonly WebApplication m_App;
+
+	public Api()
+	{
+		TcpListener Probe = new TcpListener(IPAddress.Loopback, 0);
+		Probe.Start();
+		Url = "http://127.0.0.1:" + ((IPEndPoint)Probe.LocalEndpoint).Port;
+		Probe.Stop();
+		m_App = ApiServer.Create(Url, ApiServer.s_DefaultKey, ApiServer.s_DefaultSecret, Path.Combine(AppContext.BaseDirectory, "Data"));
+		m_App.StartAsync().Wait();
+	}
+
+	public void Dispose()
+	{
+		m_App.StopAsync().Wait();
+	}
+}
+
+// Scripts made and run in this process, on the engine stand-in: the tests that use it run one at a
+// time, and each destroys what it made.
+[Xunit.CollectionDefinition("Engine", DisableParallelization = true)]
+public class EngineCollection
+{
+}
+
+[Xunit.Collection("Engine")]
+public abstract class EngineTest : IDisposable
+{
+	static EngineTest()
+	{
+		UnityEngine.Engine.RegisterScene("Test-First", () => new UnityEngine.GameObject("FirstSceneObject"));
+		UnityEngine.Engine.RegisterScene("Test-Second", () => new UnityEngine.GameObject("SecondSceneObject"));
+	}
+
+	private readonly System.Collections.Generic.List<UnityEngine.GameObject> m_Before = UnityEngine.Engine.Objects;
+
+	public void Dispose()
+	{
+		foreach (UnityEngine.GameObject Made in UnityEngine.Engine.Objects.Except(m_Before))
+		{
+			UnityEngine.Object.DestroyImmediate(Made);
+		}
+	}
+}
