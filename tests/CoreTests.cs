@@ -25,30 +25,16 @@ public class StartTests
 
 public class CoreTests : EngineTest
 {
-	private static T Inactive<T>(string Name, Action<T> Setup) where T : Component
-	{
-		GameObject Target = new GameObject(Name);
-		Target.active = false;
-		T Added = Target.AddComponent<T>();
-		Setup(Added);
-		Target.active = true;
-		return Added;
-	}
-
 	[Fact]
 	public void StartWithoutAStartSceneOnlyWaitsItsDelay()
 	{
 		Application.LoadLevel("Test-First");
 		Engine.Frame();
-		TextWriter Console = System.Console.Out;
-		StringWriter Printed = new StringWriter();
-		System.Console.SetOut(Printed);
-		Inactive<QuavaVoStartup>("Startup", S => S.m_MinimumDelay = 1);
+		Make<QuavaVoStartup>("Startup", S => S.m_MinimumDelay = 1);
 		Engine.Run(0.9f);
-		Assert.DoesNotContain("delay elapsed", Printed.ToString());
+		Assert.DoesNotContain("delay elapsed", Printed);
 		Engine.Run(0.2f);
-		System.Console.SetOut(Console);
-		Assert.Contains("delay elapsed", Printed.ToString());
+		Assert.Contains("delay elapsed", Printed);
 		Engine.Frame();
 		Assert.Equal(new[] { "Test-First" }, Engine.LoadedScenes);
 	}
@@ -121,8 +107,8 @@ public class CoreTests : EngineTest
 		MakeSingleton First = new GameObject("TestSingleton").AddComponent<MakeSingleton>();
 		MakeSingleton Second = new GameObject("TestSingleton").AddComponent<MakeSingleton>();
 		Assert.True(null == Second);
-		PlatformExcluder Excluded = Inactive<PlatformExcluder>("Excluded", E => E.m_ExcludeFromPlatforms = new[] { PlatformExtraInfo.Platform.ANDROID });
-		PlatformExcluder Kept = Inactive<PlatformExcluder>("Kept", E => E.m_ExcludeFromPlatforms = new[] { PlatformExtraInfo.Platform.IOS });
+		PlatformExcluder Excluded = Make<PlatformExcluder>("Excluded", E => E.m_ExcludeFromPlatforms = new[] { PlatformExtraInfo.Platform.ANDROID });
+		PlatformExcluder Kept = Make<PlatformExcluder>("Kept", E => E.m_ExcludeFromPlatforms = new[] { PlatformExtraInfo.Platform.IOS });
 		Engine.Frame();
 		Assert.True(null == Excluded);
 		Assert.True(null != Kept);
@@ -144,7 +130,7 @@ public class CoreTests : EngineTest
 		GameObject Listener = new GameObject("Listener");
 		UnityEngine.Object.DontDestroyOnLoad(Listener);
 		Messenger.AddListener(Listener, "ExtraScenesLoaded", OnLoaded);
-		Inactive<LoadExtraScenes>("Loader", L => { L.m_Scenes = new[] { "Test-First", "Test-Second" }; L.m_Delay = 0.5f; });
+		Make<LoadExtraScenes>("Loader", L => { L.m_Scenes = new[] { "Test-First", "Test-Second" }; L.m_Delay = 0.5f; });
 		Engine.Run(0.4f);
 		Assert.DoesNotContain(Engine.Objects, O => O.name == "FirstSceneObject");
 		Engine.Run(2.0f);
@@ -153,7 +139,7 @@ public class CoreTests : EngineTest
 
 		Application.LoadLevel("Test-Second");
 		Engine.Frame();
-		Inactive<LoadExtraScenes>("Loader", L => L.m_Scenes = new string[0]);
+		Make<LoadExtraScenes>("Loader", L => L.m_Scenes = new string[0]);
 		Engine.Run(0.2f);
 		Assert.Equal(new[] { "Test-First" }, Engine.LoadedScenes);
 		Messenger.RemoveListener(Listener, "ExtraScenesLoaded", OnLoaded);
@@ -162,8 +148,8 @@ public class CoreTests : EngineTest
 	[Fact]
 	public void FPSMonitorMeasuresTheFrameRateAndDisableIfLowFPSActsBelowItsMinimum()
 	{
-		DisableIfLowFPS Disabled = Inactive<DisableIfLowFPS>("Demanding", D => D.m_MinFPSRequired = 40.0f);
-		DisableIfLowFPS Enabled = Inactive<DisableIfLowFPS>("Modest", D => D.m_MinFPSRequired = 20.0f);
+		DisableIfLowFPS Disabled = Make<DisableIfLowFPS>("Demanding", D => D.m_MinFPSRequired = 40.0f);
+		DisableIfLowFPS Enabled = Make<DisableIfLowFPS>("Modest", D => D.m_MinFPSRequired = 20.0f);
 		Engine.Run(1.0f);
 		Assert.Equal(30.0f, FPSMonitor.GetFPSMonitor().GetFPS(), 1);
 		Assert.False(Disabled.gameObject.active);
@@ -251,7 +237,7 @@ public class CoreTests : EngineTest
 	{
 		Material Original = new Material();
 		Material[] Choices = { new Material(), new Material() };
-		RandomMaterial Varied = Inactive<RandomMaterial>("Varied", R =>
+		RandomMaterial Varied = Make<RandomMaterial>("Varied", R =>
 		{
 			R.gameObject.AddComponent<MeshRenderer>().materials = new[] { Original };
 			R._materials = Choices;
@@ -259,7 +245,7 @@ public class CoreTests : EngineTest
 		Assert.Contains(Varied.GetComponent<Renderer>().materials[0], Choices);
 
 		AnimationClip Clip = new AnimationClip("Swim", 2.0f);
-		RandomAnimOffset Offset = Inactive<RandomAnimOffset>("Swimmer", R => R.gameObject.AddComponent<Animation>().clip = Clip);
+		RandomAnimOffset Offset = Make<RandomAnimOffset>("Swimmer", R => R.gameObject.AddComponent<Animation>().clip = Clip);
 		Engine.Frame();
 		AnimationState State = Offset.animation["Swim"];
 		Assert.InRange(State.speed, 0.8f, 1.3f);

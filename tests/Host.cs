@@ -76,8 +76,34 @@ public abstract class EngineTest : IDisposable
 
 	private readonly System.Collections.Generic.List<UnityEngine.GameObject> m_Before = UnityEngine.Engine.Objects;
 
+	private readonly TextWriter m_Console = Console.Out;
+	private readonly StringWriter m_Printed = new StringWriter();
+
+	protected EngineTest()
+	{
+		Console.SetOut(m_Printed);
+	}
+
+	/// What the scripts printed since the test began.
+	protected string Printed
+	{
+		get { return m_Printed.ToString(); }
+	}
+
+	/// A script added to a new object, set up before it wakes, as the scene would have it.
+	protected static T Make<T>(string Name, Action<T> Setup) where T : UnityEngine.Component
+	{
+		UnityEngine.GameObject Target = new UnityEngine.GameObject(Name);
+		Target.active = false;
+		T Added = Target.AddComponent<T>();
+		Setup(Added);
+		Target.active = true;
+		return Added;
+	}
+
 	public void Dispose()
 	{
+		Console.SetOut(m_Console);
 		foreach (UnityEngine.GameObject Made in UnityEngine.Engine.Objects.Except(m_Before))
 		{
 			UnityEngine.Object.DestroyImmediate(Made);
