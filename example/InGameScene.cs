@@ -41,7 +41,7 @@ namespace Example
 			Pause.m_PausePanel = PausePanel;
 			Pause.m_GameplayPanel = Gameplay;
 			Box(Button(HUD, "PauseButton", Pause, "TogglePause").gameObject, 6.0f, 4.0f).transform.localPosition = new Vector3(22.0f, 16.0f, 0.0f);
-			Button(PausePanel.gameObject, "ResumeButton", Pause, "Resume");
+			Button(PausePanel.gameObject, "ResumeButton", Pause, "ResumeRequested");
 
 			UIPanel Tutorial = Panel(Manager, "TutorialPanel");
 			Text(Tutorial.gameObject, "TutorialText", "Tap the ground to send your warriors, or draw their path with your finger.");

@@ -63,7 +63,7 @@ public class PauseListener : MonoBehaviour
     {
         if (Paused == false && m_IsForPausing == true)
         {
-            PauseWithPanel(false);
+            PauseWithPanel(true);
         }
     }
 

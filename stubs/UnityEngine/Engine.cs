@@ -4,7 +4,7 @@
 // the frame, clones objects for Instantiate and loads the scenes that the host registers. The
 // host (the example, or a test) drives it: RegisterScene, Prefab, Frame, Run, Pause and Quit.
 // The host builds scenes and prefabs in code as the editor would, so a script added then gets the
-// editor's defaults and its Reset message.
+// editor's defaults, and one added to a prefab its Reset message.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace UnityEngine
 		private static List<Object> s_DestroyQueue = new List<Object>();
 		private static List<Coroutine> s_Coroutines = new List<Coroutine>();
 		private static List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-		private static Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
+		private static Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
 		private static List<string> s_SceneNames = new List<string>();
 		private static List<Action> s_SceneBuilders = new List<Action>();
@@ -145,23 +145,33 @@ namespace UnityEngine
 		// Messages
 		////////////////////////////////////////////////////////////////////////
 
-		private static MethodInfo FindMethod(Type TargetType, string MethodName)
+		// The method of that name, taking the value when one is given and nothing when none is, as
+		// Unity picks it; else the other form.
+		private static MethodInfo FindMethod(Type TargetType, string MethodName, bool HasValue)
 		{
-			(Type, string) Key = (TargetType, MethodName);
+			(Type, string, bool) Key = (TargetType, MethodName, HasValue);
 			MethodInfo Found;
 			if (!s_Methods.TryGetValue(Key, out Found))
 			{
+				MethodInfo Other = null;
 				for (Type Looper = TargetType; null != Looper && null == Found; Looper = Looper.BaseType)
 				{
 					foreach (MethodInfo Candidate in Looper.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (Candidate.Name == MethodName && Candidate.GetParameters().Length <= 1 && !Candidate.IsGenericMethod)
+						int Parameters = Candidate.GetParameters().Length;
+						if (Candidate.Name != MethodName || Parameters > 1 || Candidate.IsGenericMethod)
+						{
+							continue;
+						}
+						if ((1 == Parameters) == HasValue)
 						{
 							Found = Candidate;
 							break;
 						}
+						Other = Other ?? Candidate;
 					}
 				}
+				Found = Found ?? Other;
 				s_Methods[Key] = Found;
 			}
 			return Found;
@@ -169,7 +179,7 @@ namespace UnityEngine
 
 		internal static bool Call(Component Target, string MethodName, object Value)
 		{
-			MethodInfo Method = FindMethod(Target.GetType(), MethodName);
+			MethodInfo Method = FindMethod(Target.GetType(), MethodName, null != Value);
 			if (null == Method)
 			{
 				return false;
@@ -180,7 +190,7 @@ namespace UnityEngine
 
 		internal static object CallAndReturn(Component Target, string MethodName, object Value)
 		{
-			MethodInfo Method = FindMethod(Target.GetType(), MethodName);
+			MethodInfo Method = FindMethod(Target.GetType(), MethodName, null != Value);
 			return null != Method ? Invoke(Target, Method, Value) : null;
 		}
 
@@ -284,7 +294,8 @@ namespace UnityEngine
 		}
 
 		// The host builds scenes and prefabs as the editor would: a script added then gets the
-		// editor's Reset message; an instance made by Instantiate does not.
+		// editor's defaults, and one added to a prefab the editor's Reset message; an instance made
+		// by Instantiate gets neither.
 		internal static void ComponentAdded(Component NewComponent, bool FromHost)
 		{
 			GameObject Owner = NewComponent.m_GameObject;
@@ -295,6 +306,9 @@ namespace UnityEngine
 			if (FromHost && (Owner.m_IsAsset || s_Loading))
 			{
 				SetEditorDefaults(NewComponent);
+			}
+			if (FromHost && Owner.m_IsAsset)
+			{
 				Call(NewComponent, "Reset", null);
 			}
 			if (Owner.m_IsAsset)

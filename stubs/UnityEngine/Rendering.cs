@@ -350,6 +350,10 @@ namespace UnityEngine
 
 		public IEnumerator GetEnumerator()
 		{
+			if (null != (object)clip)
+			{
+				AnimationState Default = this[clip.name];
+			}
 			return new List<AnimationState>(m_States).GetEnumerator();
 		}
 
