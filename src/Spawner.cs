@@ -121,7 +121,7 @@ public class Spawner : MonoBehaviour
    public void OnDestroy()
    {
       Spawnable PrefabSpawnable = m_SpawnablePrefab;
-      int YetToSpawnCount = GetYetToSpawnCount();
+      int YetToSpawnCount = -GetYetToSpawnCount();
       Messenger<Spawnable, int>.BroadcastToAllListeners("SpawnerSpawnCountChanged", ref PrefabSpawnable, ref YetToSpawnCount);
    }
 
