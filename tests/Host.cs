@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
+using UnityEngine;
 
 // Runs the example, the program's start, as a process: the commands go to its standard input and
 // its printed lines come back.
@@ -99,6 +100,44 @@ public abstract class EngineTest : IDisposable
 		Setup(Added);
 		Target.active = true;
 		return Added;
+	}
+
+	/// A prefab of a swarm item, with what Setup adds.
+	protected static GameObject Item(string Name, Action<GameObject> Setup = null)
+	{
+		return Engine.Prefab(() =>
+		{
+			GameObject Prefab = new GameObject(Name);
+			Prefab.AddComponent<EndGamesSwarmItem>();
+			if (null != Setup)
+			{
+				Setup(Prefab);
+			}
+			return Prefab;
+		});
+	}
+
+	protected static SwarmItemManager.PrefabItem Pooled(GameObject Prefab, int Max, int Initial)
+	{
+		return new SwarmItemManager.PrefabItem { prefab = Prefab, maxItemCount = Max, initialInactiveItemCount = Initial };
+	}
+
+	protected static EndGamesSwarmItemManager Manager(Action<EndGamesSwarmItemManager> Setup, params SwarmItemManager.PrefabItem[] Items)
+	{
+		EndGamesSwarmItemManager Made = Make<EndGamesSwarmItemManager>("SwarmItemManager", M =>
+		{
+			M.itemPrefabs = Items;
+			M.m_PopulationGroups = new EndGamesSwarmItemManager.PopulationGroup[0];
+			M.m_SceneToLoadOnceSetUp = string.Empty;
+			Setup(M);
+		});
+		Engine.Run(0.6f);
+		return Made;
+	}
+
+	protected static int Count(string Name, bool Active)
+	{
+		return Engine.Objects.Count(O => O.name == Name + "(Clone)" && O.active == Active);
 	}
 
 	public void Dispose()

@@ -50,43 +50,6 @@ public class SwarmTests : EngineTest
 		}
 	}
 
-	private static GameObject Item(string Name, Action<GameObject> Setup = null)
-	{
-		return Engine.Prefab(() =>
-		{
-			GameObject Prefab = new GameObject(Name);
-			Prefab.AddComponent<EndGamesSwarmItem>();
-			if (null != Setup)
-			{
-				Setup(Prefab);
-			}
-			return Prefab;
-		});
-	}
-
-	private static SwarmItemManager.PrefabItem Pooled(GameObject Prefab, int Max, int Initial)
-	{
-		return new SwarmItemManager.PrefabItem { prefab = Prefab, maxItemCount = Max, initialInactiveItemCount = Initial };
-	}
-
-	private static EndGamesSwarmItemManager Manager(Action<EndGamesSwarmItemManager> Setup, params SwarmItemManager.PrefabItem[] Items)
-	{
-		EndGamesSwarmItemManager Made = Make<EndGamesSwarmItemManager>("SwarmItemManager", M =>
-		{
-			M.itemPrefabs = Items;
-			M.m_PopulationGroups = new EndGamesSwarmItemManager.PopulationGroup[0];
-			M.m_SceneToLoadOnceSetUp = string.Empty;
-			Setup(M);
-		});
-		Engine.Run(0.6f);
-		return Made;
-	}
-
-	private static int Count(string Name, bool Active)
-	{
-		return Engine.Objects.Count(O => O.name == Name + "(Clone)" && O.active == Active);
-	}
-
 	[Fact]
 	public void TheSwarmItemManagerPoolsItsPrefabsWithinTheirLimitsAndGroups()
 	{
