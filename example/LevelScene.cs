@@ -39,7 +39,7 @@ namespace Example
 				Items.Add(PrefabItem(s_CoatingPrefab.gameObject, 40, 10));
 				foreach (GameObject Effect in s_EffectPrefabs)
 				{
-					Items.Add(PrefabItem(Effect, 40, 4));
+					Items.Add(PrefabItem(Effect, 200, 4));
 				}
 				M.itemPrefabs = Items.ToArray();
 				EndGamesSwarmItemManager.PopulationGroup Bad = new EndGamesSwarmItemManager.PopulationGroup();

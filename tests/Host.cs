@@ -83,6 +83,8 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		Console.SetOut(m_Printed);
+		// The device's locale, as the example has it.
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
 	}
 
 	/// What the scripts printed since the test began.
