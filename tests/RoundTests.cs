@@ -12,7 +12,7 @@ public class RoundGameTests
 	{
 		using (Game TheGame = new Game())
 		{
-			string Output = TheGame.Run(MenuGameTests.ToStore + ";show;tap Stomach#1;tap PlayStomach;wait 5;tap TutorialOK;wait 5;show;click 840 500;wait 10;click 840 250;wait 30;show;tap GoButton;wait 1;show;tap AdButton;wait 1;show;tap MenuButton;wait 3;show");
+			string Output = TheGame.Run(MenuGameTests.ToStore + ";show;touch down 531 461;touch up 531 461;tap PlayStomach;wait 5;tap TutorialOK;wait 5;show;click 840 500;wait 10;click 840 250;wait 30;show;tap GoButton;wait 1;show;tap AdButton;wait 1;show;tap MenuButton;wait 3;show");
 			string[] Shown = MenuGameTests.Shows(Output);
 			Assert.Equal(4, Shown[0].Split("text Stomach: Low").Length - 1);
 			Assert.Contains("text HealthText: Health", Shown[1]);
