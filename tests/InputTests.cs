@@ -17,14 +17,13 @@ public class InputGameTests
 		using (Game TheGame = new Game())
 		{
 			string[] Shown = MenuGameTests.Shows(TheGame.Run(MenuGameTests.ToLevel + ";tap TutorialOK;wait 10;show;click 934 691;wait 3;show;click 512 384;wait 4;show;"
-				+ "touch down 512 384;touch move 650 384;touch move 800 384;show;touch up 800 384;wait 4;show;wait 1;show"));
+				+ "touch down 512 384;touch move 650 384;touch move 800 384;show;touch up 800 384;wait 4;show"));
 			Assert.All(WarriorXs(Shown[0]), X => Assert.True(X < -14.0f));
 			Assert.All(WarriorXs(Shown[1]), X => Assert.True(X < -14.0f));
 			Assert.True(WarriorXs(Shown[2]).Count(X => X > -3.0f && X < 3.0f) >= WarriorXs(Shown[2]).Length * 3 / 4);
 			Assert.Contains("world GestureBeginMarker (0.0, 0.0)", Shown[3]);
 			Assert.True(WarriorXs(Shown[4]).Count(X => X > 11.0f) > WarriorXs(Shown[4]).Length / 2);
-			Assert.Contains("world GestureBeginMarker", Shown[4]);
-			Assert.DoesNotContain("world GestureBeginMarker", Shown[5]);
+			Assert.DoesNotContain("world GestureBeginMarker", Shown[4]);
 		}
 	}
 }
