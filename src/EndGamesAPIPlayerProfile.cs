@@ -25,7 +25,7 @@ public class EndGamesAPIPlayerProfile : MonoBehaviour
     private const string s_LastFacebookConnectPromptShowtimeTag = "LastFacebookConnectPromptShowtime";
 
     public int m_IgcAmount;
-    public List<int> m_ReadNewsIDs;
+    public List<int> m_ReadNewsIDs = new List<int>();
     public DateTime m_LastFacebookConnectPromptShowtime;
 
     public EndGamesAPIPlayerProfileSavedData()
