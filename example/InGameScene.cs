@@ -32,7 +32,7 @@ namespace Example
 				S.m_CountSpriteText = Text(BombItem, "BombCount", string.Empty);
 				S.m_UseMessage = "FireBomb";
 				S.m_UseFailMessage = "BombUseFailed";
-				S.m_UseBasicEffect = Effect("BombUseEffect", 0.5f);
+				S.m_UseBasicEffect = Effect("BombUseEffect", 0.5f, s_UILayer);
 			});
 
 			PauseListener Pause = Add<PauseListener>(Make("PauseListener", null));
@@ -70,7 +70,7 @@ namespace Example
 				H.m_HealthRatioSpriteText = Text(Round, "RoundHealth", "Health {0:P0}");
 				H.m_ScoreSpriteText = Text(Round, "RoundScore", "Score {0}");
 				H.m_StarDisplays = new EndOfRoundHandler.StarDisplay[3];
-				BasicEffect StarEffect = Effect("StarEffect", 0.5f);
+				BasicEffect StarEffect = Effect("StarEffect", 0.5f, s_UILayer);
 				for (int Star = 0; Star < H.m_StarDisplays.Length; ++Star)
 				{
 					H.m_StarDisplays[Star] = new EndOfRoundHandler.StarDisplay();

@@ -123,14 +123,15 @@ namespace Example
 			return Add<BoxCollider>(Target, B => B.size = new Vector3(Width, Height, 1.0f));
 		}
 
-		private static BasicEffect Effect(string Name, float Seconds, bool Loop = false)
+		private static BasicEffect Effect(string Name, float Seconds, int Layer = 0)
 		{
 			return Engine.Prefab(() =>
 			{
 				GameObject Prefab = new GameObject(Name);
+				Prefab.layer = Layer;
 				Add<ParticleEmitter>(Prefab, P => { P.minEnergy = Seconds; P.maxEnergy = Seconds; });
 				Add<AudioSource>(Prefab, A => A.clip = new AudioClip(Name + "Sound", Seconds));
-				return Add<BasicEffect>(Prefab, E => E.m_LoopParticles = Loop).gameObject;
+				return Add<BasicEffect>(Prefab).gameObject;
 			}).GetComponent<BasicEffect>();
 		}
 

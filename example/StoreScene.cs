@@ -55,11 +55,11 @@ namespace Example
 
 			// The store.
 			UIPanel Purchasing = Panel(Manager, "PurchasingPanel");
-			BasicEffect BuySuccess = Effect("BuySuccessEffect", 0.5f);
-			BasicEffect BuyFailure = Effect("BuyFailureEffect", 0.5f);
+			BasicEffect BuySuccess = Effect("BuySuccessEffect", 0.5f, s_UILayer);
+			BasicEffect BuyFailure = Effect("BuyFailureEffect", 0.5f, s_UILayer);
 			foreach (int OptionID in new[] { 200, 201, 202, 210, 220 })
 			{
-				StoreItem(Menu, "Item" + OptionID, OptionID, 210 == OptionID, Purchasing, BuySuccess, BuyFailure, Effect("UseEffect", 0.5f));
+				StoreItem(Menu, "Item" + OptionID, OptionID, 210 == OptionID, Purchasing, BuySuccess, BuyFailure, Effect("UseEffect", 0.5f, s_UILayer));
 			}
 			MessageBox(Manager, "MessageBox_ConfirmIapBuy", true);
 			MessageBox(Manager, "MessageBox_ConfirmIgcBuy", true);

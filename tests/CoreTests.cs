@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -255,35 +253,20 @@ public class CoreTests : EngineTest
 
 	// PlatformExtraInfo keeps its first instance's settings in statics, so each case runs on its own
 	// copy of the engine and the game.
-	private class FreshGame : AssemblyLoadContext
-	{
-		public FreshGame() : base(false)
-		{
-		}
-
-		protected override Assembly Load(AssemblyName Name)
-		{
-			return ("UnityEngine" == Name.Name || "Microwarriors" == Name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, Name.Name + ".dll")) : null;
-		}
-	}
-
 	private static Func<string, object> PlatformExtraInfoWith(string BundleID, bool TestMode, bool SimulateOffline)
 	{
-		Assembly Game = new FreshGame().LoadFromAssemblyName(new AssemblyName("Microwarriors"));
-		Type Info = Game.GetType("PlatformExtraInfo");
-		Type GameObjectType = Info.BaseType.BaseType.BaseType.Assembly.GetType("UnityEngine.GameObject");
+		FreshGame Fresh = new FreshGame();
 		for (int Instance = 0; Instance < 2; ++Instance)
 		{
-			dynamic Target = Activator.CreateInstance(GameObjectType, "PlatformExtraInfo");
-			Target.active = false;
-			dynamic Added = Target.AddComponent(Info);
-			Added.m_BundleID = 0 == Instance ? BundleID : "second.kong";
-			Added.m_TestMode = TestMode;
-			Info.GetField("m_TestPlatform").SetValue(Added, Enum.Parse(Info.GetNestedType("Platform"), "IOS"));
-			Added.m_SimulateOffline = SimulateOffline;
-			Target.active = true;
+			Fresh.Make("PlatformExtraInfo", Info =>
+			{
+				FreshGame.Set(Info, "m_BundleID", 0 == Instance ? BundleID : "second.kong");
+				FreshGame.Set(Info, "m_TestMode", TestMode);
+				FreshGame.Set(Info, "m_TestPlatform", "IOS");
+				FreshGame.Set(Info, "m_SimulateOffline", SimulateOffline);
+			});
 		}
-		return Method => Info.GetMethod(Method).Invoke(null, null);
+		return Method => Fresh.Call("PlatformExtraInfo", Method);
 	}
 
 	[Fact]

@@ -151,3 +151,47 @@ public abstract class EngineTest : IDisposable
 		}
 	}
 }
+
+// A copy of the engine and the game of their own, for the scripts that keep their first settings
+// in statics.
+public sealed class FreshGame : System.Runtime.Loader.AssemblyLoadContext
+{
+	private readonly System.Reflection.Assembly m_Game;
+
+	public FreshGame()
+	{
+		m_Game = LoadFromAssemblyName(new System.Reflection.AssemblyName("Microwarriors"));
+	}
+
+	protected override System.Reflection.Assembly Load(System.Reflection.AssemblyName Name)
+	{
+		return ("UnityEngine" == Name.Name || "Microwarriors" == Name.Name) ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, Name.Name + ".dll")) : null;
+	}
+
+	private Type Find(string TypeName)
+	{
+		return m_Game.GetType(TypeName) ?? m_Game.GetReferencedAssemblies().Select(Name => LoadFromAssemblyName(Name).GetType(TypeName)).First(Found => null != Found);
+	}
+
+	public static void Set(object Target, string Field, object Value)
+	{
+		System.Reflection.FieldInfo Info = Target.GetType().GetField(Field);
+		Info.SetValue(Target, Info.FieldType.IsEnum ? Enum.Parse(Info.FieldType, (string)Value) : Value);
+	}
+
+	/// A script added to a new object, set up before it wakes.
+	public object Make(string TypeName, Action<object> Setup)
+	{
+		dynamic Target = Activator.CreateInstance(Find("UnityEngine.GameObject"), TypeName);
+		Target.active = false;
+		object Added = Target.AddComponent(Find(TypeName));
+		Setup(Added);
+		Target.active = true;
+		return Added;
+	}
+
+	public object Call(string TypeName, string Method, params object[] Arguments)
+	{
+		return Find(TypeName).GetMethod(Method).Invoke(null, Arguments);
+	}
+}

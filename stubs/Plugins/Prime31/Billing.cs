@@ -1,8 +1,8 @@
 // Stand-in of Prime31's in-app billing plug-ins (Google Play: IABAndroid, IABAndroidManager;
 // Amazon: AmazonIAP, AmazonIAPManager, AmazonItem, AmazonReceipt; and the StoreKit types that
 // IAPInterface names). Billing is there, but no purchase is ever paid: every purchase request is
-// answered with a failure. The managers' answers are the callbacks that the store's app would
-// call; only test code calls the success ones.
+// answered with a failure, on the next frame as the store's app answers. The managers' answers
+// are the callbacks that the store's app would call; only test code calls the success ones.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,7 +23,35 @@ public class IABAndroid
 	public static void purchaseProduct(string ProductID)
 	{
 		Debug.Log("IABAndroid: purchase " + ProductID);
-		IABAndroidManager.purchaseFailed("The purchase of " + ProductID + " was not paid.");
+		BillingAnswers.Answer(() => IABAndroidManager.purchaseFailed("The purchase of " + ProductID + " was not paid."));
+	}
+}
+
+// Gives the store's answers on the next frame.
+public class BillingAnswers : MonoBehaviour
+{
+	private static BillingAnswers s_Instance;
+	private List<Action> m_Answers = new List<Action>();
+
+	public static void Answer(Action TheAnswer)
+	{
+		if (null == s_Instance)
+		{
+			GameObject Answering = new GameObject("BillingAnswers");
+			DontDestroyOnLoad(Answering);
+			s_Instance = Answering.AddComponent<BillingAnswers>();
+		}
+		s_Instance.m_Answers.Add(TheAnswer);
+	}
+
+	public void Update()
+	{
+		List<Action> Answers = m_Answers;
+		m_Answers = new List<Action>();
+		foreach (Action Looper in Answers)
+		{
+			Looper();
+		}
 	}
 }
 
@@ -102,7 +130,7 @@ public class AmazonIAP
 	public static void initiatePurchaseRequest(string Sku)
 	{
 		Debug.Log("AmazonIAP: purchase " + Sku);
-		AmazonIAPManager.purchaseFailed();
+		BillingAnswers.Answer(AmazonIAPManager.purchaseFailed);
 	}
 }
 
