@@ -2,6 +2,7 @@
 // arrays to ArrayList, numbers to double, and strings, booleans and null as themselves; null for
 // text that is not JSON.
 using System.Collections;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -55,7 +56,7 @@ public class MiniJSON
 
 	public static string jsonEncode(object Json)
 	{
-		return Encode(Json).ToJsonString();
+		return Encode(Json).ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 	}
 
 	private static JsonNode Encode(object Value)

@@ -23,35 +23,7 @@ public class IABAndroid
 	public static void purchaseProduct(string ProductID)
 	{
 		Debug.Log("IABAndroid: purchase " + ProductID);
-		BillingAnswers.Answer(() => IABAndroidManager.purchaseFailed("The purchase of " + ProductID + " was not paid."));
-	}
-}
-
-// Gives the store's answers on the next frame.
-public class BillingAnswers : MonoBehaviour
-{
-	private static BillingAnswers s_Instance;
-	private List<Action> m_Answers = new List<Action>();
-
-	public static void Answer(Action TheAnswer)
-	{
-		if (null == s_Instance)
-		{
-			GameObject Answering = new GameObject("BillingAnswers");
-			DontDestroyOnLoad(Answering);
-			s_Instance = Answering.AddComponent<BillingAnswers>();
-		}
-		s_Instance.m_Answers.Add(TheAnswer);
-	}
-
-	public void Update()
-	{
-		List<Action> Answers = m_Answers;
-		m_Answers = new List<Action>();
-		foreach (Action Looper in Answers)
-		{
-			Looper();
-		}
+		NativeAnswers.Answer(() => IABAndroidManager.purchaseFailed("The purchase of " + ProductID + " was not paid."));
 	}
 }
 
@@ -130,7 +102,7 @@ public class AmazonIAP
 	public static void initiatePurchaseRequest(string Sku)
 	{
 		Debug.Log("AmazonIAP: purchase " + Sku);
-		BillingAnswers.Answer(AmazonIAPManager.purchaseFailed);
+		NativeAnswers.Answer(AmazonIAPManager.purchaseFailed);
 	}
 }
 

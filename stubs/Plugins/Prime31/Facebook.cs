@@ -68,7 +68,7 @@ public class FacebookAndroid
 		}
 		else if ("POST" == HttpMethod)
 		{
-			Debug.Log("Facebook: POST " + GraphPath + " " + MiniJSON.jsonEncode(new Hashtable(Parameters)));
+			Debug.Log("Facebook: POST " + GraphPath + " " + MiniJSON.jsonEncode(Parameters));
 			Hashtable Answer = new Hashtable();
 			Answer["id"] = Guid.NewGuid().ToString("N");
 			FacebookAndroidManager.graphRequestDidSucceed(Answer);
@@ -105,7 +105,7 @@ public class FacebookAndroid
 
 	public static void showDialog(string DialogType, Dictionary<string, string> Options)
 	{
-		Debug.Log("Facebook: dialog " + DialogType + " " + MiniJSON.jsonEncode(new Hashtable(Options)));
+		Debug.Log("Facebook: dialog " + DialogType + " " + MiniJSON.jsonEncode(Options));
 		FacebookAndroidManager.dialogDidSucceed("post_id=" + Guid.NewGuid().ToString("N"));
 	}
 }

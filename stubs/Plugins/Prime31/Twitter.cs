@@ -1,5 +1,5 @@
-// Stand-in of Prime31's Twitter plug-in for Android: logging in always succeeds and each update is
-// printed.
+// Stand-in of Prime31's Twitter plug-in for Android: it is ready on the next frame, logging in
+// always succeeds and each update is printed.
 using System;
 using UnityEngine;
 
@@ -9,7 +9,7 @@ public class TwitterAndroid
 
 	public static void init(string ConsumerKey, string ConsumerSecret)
 	{
-		TwitterAndroidManager.twitterInitialized();
+		NativeAnswers.Answer(TwitterAndroidManager.twitterInitialized);
 	}
 
 	public static bool isLoggedIn()
