@@ -20,6 +20,7 @@ public class ApiGameTests
 			Assert.True(Output.IndexOf("API: PreloadComplete") < Output.IndexOf("preload complete"));
 			Assert.Contains("scenes: Scene-StoreUI", Output);
 			Assert.Contains("text Item202Title: Titanium Armor", Output);
+			Assert.Contains("Testing api\nGot Options: Option 87: Progress 0, Unlocked False, Count 0\nGot Options: Option 87: Progress 1, Unlocked True, Count 1\nHas Option: True", Output);
 			Assert.DoesNotContain("Error", Output);
 		}
 	}

@@ -52,7 +52,10 @@ public class FacebookGameTests
 			Assert.Contains("panel PanelManager: MainMenuPanel", Shown[6]);
 			Assert.Contains("text PatientName: Polly Plaque", Shown[6]);
 
-			Assert.Contains("panel PanelManager: MainMenuPanel", MenuGameTests.Shows(TheGame.Run("wait 6;show", "--facebook", AccountFile))[0]);
+			string[] Again = MenuGameTests.Shows(TheGame.Run("wait 6;show;tap NewPatient#1;wait 1;show;tap FacebookPromptConnect;wait 3;show", "--facebook", AccountFile));
+			Assert.Contains("panel PanelManager: MainMenuPanel", Again[0]);
+			Assert.Contains("panel PanelManager: FacebookPromptPanel", Again[1]);
+			Assert.Contains("panel PanelManager: FriendsPanel", Again[2]);
 		}
 		File.Delete(AccountFile);
 	}

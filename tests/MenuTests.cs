@@ -86,13 +86,16 @@ public class MenuGameTests
 	{
 		using (Game TheGame = new Game())
 		{
-			string[] Loading = Shows(TheGame.Run(ToStore + ";tap PlayStomach;wait 1;show;wait 2;show;wait 3;tap TutorialOK;wait 1;show"));
+			string Output = TheGame.Run(ToStore + ";tap PlayStomach;wait 1;show;wait 2;show;wait 3;tap TutorialOK;wait 1;show;tap RetryButton;wait 2;show");
+			string[] Loading = Shows(Output);
 			Assert.Matches("text LoadingText: (Scrubbing in|Sharpening flagella|Counting germs)...", Loading[0]);
 			Assert.Contains("scenes: Scene-StoreUI", Loading[0]);
 			Assert.DoesNotContain("button PlayMouth", Loading[0]);
 			Assert.Contains("scenes: Level-Stomach", Loading[1]);
 			Assert.Contains("text CloneRate: Clone rate x1.", Loading[2]);
 			Assert.DoesNotContain("text CloneRate: Clone rate x1.0", Loading[2]);
+			Assert.Contains("RetryButton: Loading Level-Stomach...", Output);
+			Assert.Contains("scenes: Level-Stomach", Loading[3]);
 		}
 	}
 
