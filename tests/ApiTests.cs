@@ -210,7 +210,6 @@ public class ApiTests : EngineTest
 	[Fact]
 	public void UserOptionsAreSavedLocallyAndRemotelyAndReadBackOnTheNextStart()
 	{
-		PlayerPrefs.DeleteKey("EndAPI:UserOptions");
 		using (Api Server = new Api())
 		{
 			EndGamesAPI First = MakeApi(Server.Url, A => { A.m_SaveUserOptionsLocally = true; A.m_SaveUserOptionsRemotely = true; A.m_SaveUserOptionsInterval = 2.0f; });

@@ -83,6 +83,7 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		Console.SetOut(m_Printed);
+		UnityEngine.PlayerPrefs.File = null;
 		// The device's locale, as the example has it.
 		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
 	}

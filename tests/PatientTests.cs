@@ -43,7 +43,6 @@ public class PatientTests : EngineTest
 	[Fact]
 	public void ThePlayerProfileIsMadeOnFirstUseAndKeptWithItsCoinsNewsAndPromptTime()
 	{
-		PlayerPrefs.DeleteKey("EGAPIPPSD");
 		List<int> Heard = new List<int>();
 		GameObject Listener = new GameObject("Listener");
 		Messenger<int>.AddListener(Listener, "PlayerProfileIgcAmountAltered", (ref int Amount) => Heard.Add(Amount));
@@ -101,10 +100,6 @@ public class PatientTests : EngineTest
 	[Fact]
 	public void FourPatientsAreKeptAndANewSetStartsFromTheInitialData()
 	{
-		for (int Index = 0; Index < 4; ++Index)
-		{
-			PlayerPrefs.DeleteKey(PatientData.s_PreferencesKey + Index);
-		}
 		Make<PatientDatasLoader>("Loader", L => L.m_InitialPatientDatas = Enumerable.Range(1, 4).Select(Number => new PatientDatasLoader.InitialPatientData { m_Name = "Patient " + Number, m_DateOfBirth = "0" + Number + "/02/1990", m_Gender = "female" }).ToArray());
 		Engine.Frame();
 		Assert.True(Ask(PatientDatas.GetPatientDatasGameObject(), "PatientDatasGetIsNew", false));

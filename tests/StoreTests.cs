@@ -90,7 +90,6 @@ public class StoreTests : EngineTest
 	public void APaidPurchaseGrantsTheRewardAndTheItem()
 	{
 		OfflineApi();
-		PlayerPrefs.DeleteKey("EGAPIPPSD");
 		new GameObject("Billing").AddComponent<IAPInterface>();
 		Assert.True(IAPInterface.canMakePayments());
 		EndGamesAPIStoreItem Coins = StoreItem(220);

@@ -208,11 +208,6 @@ namespace UnityEngine
 			Console.WriteLine("Warning: " + Message);
 		}
 
-		public static void LogWarning(object Message, Object Context)
-		{
-			LogWarning(Message);
-		}
-
 		public static void LogError(object Message)
 		{
 			Console.WriteLine("Error: " + Message);
@@ -247,11 +242,6 @@ namespace UnityEngine
 		public static bool HasKey(string Key)
 		{
 			return s_Values.ContainsKey(Key);
-		}
-
-		public static void DeleteKey(string Key)
-		{
-			s_Values.Remove(Key);
 		}
 
 		public static string GetString(string Key)

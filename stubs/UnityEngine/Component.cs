@@ -159,11 +159,6 @@ namespace UnityEngine
 			get { return null != (object)m_Parent ? m_Parent.root : this; }
 		}
 
-		public int childCount
-		{
-			get { return m_Children.Count; }
-		}
-
 		public int GetChildCount()
 		{
 			return m_Children.Count;

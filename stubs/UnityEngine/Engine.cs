@@ -411,7 +411,7 @@ namespace UnityEngine
 				if (Looper is MonoBehaviour)
 				{
 					Disable((MonoBehaviour)Looper);
-					StopCoroutines((MonoBehaviour)Looper, null);
+					StopCoroutines((MonoBehaviour)Looper);
 				}
 			}
 		}
@@ -491,7 +491,7 @@ namespace UnityEngine
 				{
 					Call(Behaviour, "OnDestroy", null);
 				}
-				StopCoroutines(Behaviour, null);
+				StopCoroutines(Behaviour);
 				CancelInvokes(Behaviour, null);
 			}
 			Target.m_IsDestroyed = true;
@@ -779,11 +779,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour Owner, string MethodName)
+		internal static void StopCoroutines(MonoBehaviour Owner)
 		{
 			foreach (Coroutine Looper in s_Coroutines.ToArray())
 			{
-				if (Looper.m_Owner == (object)Owner && (null == MethodName || Looper.m_Routine.GetType().Name.Contains("<" + MethodName + ">")))
+				if (Looper.m_Owner == (object)Owner)
 				{
 					Looper.m_IsDone = true;
 					s_Coroutines.Remove(Looper);
@@ -804,11 +804,6 @@ namespace UnityEngine
 		internal static void CancelInvokes(MonoBehaviour Owner, string MethodName)
 		{
 			s_Invokes.RemoveAll(Entry => Entry.m_Owner == (object)Owner && (null == MethodName || Entry.m_MethodName == MethodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour Owner, string MethodName)
-		{
-			return s_Invokes.Exists(Entry => Entry.m_Owner == (object)Owner && Entry.m_MethodName == MethodName);
 		}
 
 		private static void RunInvokes()
@@ -1022,11 +1017,6 @@ namespace UnityEngine
 				}
 			}
 			s_VisibleRenderers = Visible;
-		}
-
-		internal static bool IsVisible(Renderer Target)
-		{
-			return s_VisibleRenderers.Contains(Target);
 		}
 	}
 }

@@ -18,10 +18,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string Name) : this(Name, true)
 		{
 		}
@@ -166,16 +162,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + MethodName + " has no receiver!");
 			}
-		}
-
-		public void SendMessage(string MethodName, object Value)
-		{
-			SendMessage(MethodName, Value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string MethodName)
-		{
-			SendMessage(MethodName, null, SendMessageOptions.RequireReceiver);
 		}
 	}
 

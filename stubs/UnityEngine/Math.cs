@@ -258,8 +258,6 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public const float PI = (float)Math.PI;
-
 		public static float Max(float A, float B) { return A > B ? A : B; }
 		public static int Max(int A, int B) { return A > B ? A : B; }
 		public static float Min(float A, float B) { return A < B ? A : B; }

@@ -29,16 +29,6 @@ namespace UnityEngine
 			return StartCoroutine((IEnumerator)Routine);
 		}
 
-		public void StopCoroutine(string MethodName)
-		{
-			Engine.StopCoroutines(this, MethodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
-		}
-
 		public void Invoke(string MethodName, float Time)
 		{
 			Engine.AddInvoke(this, MethodName, Time, -1.0f);
@@ -57,11 +47,6 @@ namespace UnityEngine
 		public void CancelInvoke()
 		{
 			Engine.CancelInvokes(this, null);
-		}
-
-		public bool IsInvoking(string MethodName)
-		{
-			return Engine.IsInvoking(this, MethodName);
 		}
 	}
 
@@ -96,11 +81,6 @@ namespace UnityEngine
 		public bool isDone
 		{
 			get { return m_IsDone; }
-		}
-
-		public float progress
-		{
-			get { return m_IsDone ? 1.0f : 0.0f; }
 		}
 	}
 }

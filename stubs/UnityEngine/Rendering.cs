@@ -37,11 +37,6 @@ namespace UnityEngine
 			get { return (Material[])m_Materials.Clone(); }
 			set { m_Materials = (Material[])value.Clone(); }
 		}
-
-		public bool isVisible
-		{
-			get { return Engine.IsVisible(this); }
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -320,11 +315,6 @@ namespace UnityEngine
 			State.enabled = true;
 			State.time = 0.0f;
 			return true;
-		}
-
-		public bool Play()
-		{
-			return null != (object)clip && Play(clip.name);
 		}
 
 		public void CrossFade(string Name)

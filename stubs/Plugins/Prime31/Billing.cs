@@ -57,14 +57,6 @@ public class IABAndroidManager
 			purchaseFailedEvent(Error);
 		}
 	}
-
-	public static void purchaseCancelled(string Error)
-	{
-		if (null != purchaseCancelledEvent)
-		{
-			purchaseCancelledEvent(Error);
-		}
-	}
 }
 
 public class AmazonItem
@@ -80,11 +72,6 @@ public class AmazonItem
 public class AmazonReceipt
 {
 	public string sku;
-
-	public AmazonReceipt(string Sku)
-	{
-		sku = Sku;
-	}
 }
 
 public class AmazonIAP
@@ -113,27 +100,11 @@ public class AmazonIAPManager
 	public static event Action<AmazonReceipt> purchaseSuccessfulEvent;
 	public static event Action purchaseFailedEvent;
 
-	public static void itemDataRequestFailed()
-	{
-		if (null != itemDataRequestFailedEvent)
-		{
-			itemDataRequestFailedEvent();
-		}
-	}
-
 	public static void itemDataRequestFinished(List<string> UnavailableSkus, List<AmazonItem> AvailableItems)
 	{
 		if (null != itemDataRequestFinishedEvent)
 		{
 			itemDataRequestFinishedEvent(UnavailableSkus, AvailableItems);
-		}
-	}
-
-	public static void purchaseSuccessful(AmazonReceipt Receipt)
-	{
-		if (null != purchaseSuccessfulEvent)
-		{
-			purchaseSuccessfulEvent(Receipt);
 		}
 	}
 
@@ -148,7 +119,6 @@ public class AmazonIAPManager
 
 public class StoreKitProduct
 {
-	public string productIdentifier;
 }
 
 public class StoreKitTransaction
