@@ -134,10 +134,18 @@ namespace UnityEngine
 			SendToAll("OnApplicationPause", Paused);
 		}
 
-		/// The application quits: OnApplicationQuit, then the preferences are written.
+		/// The application quits: OnApplicationQuit, every object is destroyed, then the preferences
+		/// are written.
 		public static void Quit()
 		{
 			SendToAll("OnApplicationQuit", null);
+			foreach (GameObject Looper in s_Objects.ToArray())
+			{
+				if (null == (object)Looper.transform.parent)
+				{
+					DestroyNow(Looper);
+				}
+			}
 			PlayerPrefs.Save();
 		}
 
