@@ -112,7 +112,7 @@ namespace UnityEngine
 			set { m_LocalScale = value; }
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get
 			{
@@ -181,12 +181,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Vector3 TransformPoint(Vector3 LocalPoint)
+		internal Vector3 TransformPoint(Vector3 LocalPoint)
 		{
 			return position + rotation * Vector3.Scale(lossyScale, LocalPoint);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 WorldPoint)
+		internal Vector3 InverseTransformPoint(Vector3 WorldPoint)
 		{
 			Vector3 Scale = lossyScale;
 			Vector3 Local = Quaternion.Inverse(rotation) * (WorldPoint - position);
