@@ -1,5 +1,5 @@
 // Scene-InGameUI, which each level loads on top of itself: the HUD (health, populations, clone
-// rate, the bomb and the pause button), the tutorial, the pause panel and the end of a round.
+// rate, the bomb, the reinforcements and the pause button), the tutorial, the pause panel and the end of a round.
 using UnityEngine;
 
 namespace Example
@@ -22,25 +22,17 @@ namespace Example
 			Add<UIPopulationCounter>(Text(HUD, "WarriorCount", "Warriors: {0}").gameObject, C => C.m_PopulationCounterInfos = new[] { Population(s_WarriorPrefab, true) });
 			Add<UICloneRateMultiplier>(Text(HUD, "CloneRate", "Clone rate x{0:F1}").gameObject);
 
-			// The bomb of the store, used from the HUD: its use message fires the level's bomb.
-			GameObject BombItem = Make("BombItem", HUD);
-			Add<EndGamesAPIStoreItem>(BombItem, S =>
-			{
-				S.m_OptionID = 210;
-				S.m_UseButton = Button(BombItem, "UseBomb");
-				Box(S.m_UseButton.gameObject, 6.0f, 4.0f).transform.localPosition = new Vector3(22.0f, -16.0f, 0.0f);
-				S.m_CountSpriteText = Text(BombItem, "BombCount", string.Empty);
-				S.m_UseMessage = "FireBomb";
-				S.m_UseFailMessage = "BombUseFailed";
-				S.m_UseBasicEffect = Effect("BombUseEffect", 0.5f, s_UILayer);
-			});
+			// The usable items of the store: the bomb fires the level's bomb, the reinforcements call
+			// the level's reinforcement spawner when it can spawn.
+			UsableItem(HUD, "Bomb", 210, 22.0f, string.Empty, "FireBomb");
+			UsableItem(HUD, "Reinforcements", 211, 14.0f, "CanCallReinforcements", "CallReinforcements");
 
 			PauseListener Pause = Add<PauseListener>(Make("PauseListener", null));
 			UIPanel PausePanel = Panel(Manager, "PausePanel");
 			Pause.m_PanelManager = Manager;
 			Pause.m_PausePanel = PausePanel;
 			Pause.m_GameplayPanel = Gameplay;
-			Box(Button(HUD, "PauseButton", Pause, "TogglePause").gameObject, 6.0f, 4.0f).transform.localPosition = new Vector3(22.0f, 16.0f, 0.0f);
+			Box(Button(HUD, "PauseButton", Pause, "PauseRequested").gameObject, 6.0f, 4.0f).transform.localPosition = new Vector3(22.0f, 16.0f, 0.0f);
 			Button(PausePanel.gameObject, "ResumeButton", Pause, "ResumeRequested");
 
 			UIPanel Tutorial = Panel(Manager, "TutorialPanel");
@@ -79,13 +71,29 @@ namespace Example
 					H.m_StarDisplays[Star].m_DisplayBasicEffect = StarEffect;
 				}
 			});
-			Button(Ad.gameObject, "AdButton", Handler, "EndEndOfRoundWithAd");
-			Button(Ad.gameObject, "SkipAdButton", Handler, "EndEndOfRound");
-			LoadLevelButton(Round, "MenuButton", "Scene-StoreUI", Loading, LoadingText, EndOfRound, MenuMix, Handler);
-			LoadLevelButton(Round, "RetryButton", string.Empty, Loading, LoadingText, EndOfRound, null, Handler);
+			LoadLevelButton(Ad.gameObject, "AdButton", "Scene-StoreUI", Loading, LoadingText, Ad, MenuMix, Handler, "EndEndOfRoundWithAd");
+			LoadLevelButton(Ad.gameObject, "SkipAdButton", "Scene-StoreUI", Loading, LoadingText, Ad, MenuMix, Handler, "EndEndOfRound");
+			LoadLevelButton(Round, "MenuButton", "Scene-StoreUI", Loading, LoadingText, EndOfRound, MenuMix, Handler, "EndEndOfRound");
+			LoadLevelButton(Round, "RetryButton", string.Empty, Loading, LoadingText, EndOfRound, null, Handler, "EndEndOfRound");
 		}
 
-		private static void LoadLevelButton(GameObject Parent, string Name, string Scene, UIPanel Loading, SpriteText LoadingText, UIPanel Dismiss, AudioMix Mix, EndOfRoundHandler Handler)
+		private static void UsableItem(GameObject HUD, string Name, int OptionID, float X, string CheckMessage, string UseMessage)
+		{
+			GameObject Item = Make(Name + "Item", HUD);
+			Add<EndGamesAPIStoreItem>(Item, S =>
+			{
+				S.m_OptionID = OptionID;
+				S.m_UseButton = Button(Item, "Use" + Name);
+				Box(S.m_UseButton.gameObject, 6.0f, 4.0f).transform.localPosition = new Vector3(X, -16.0f, 0.0f);
+				S.m_CountSpriteText = Text(Item, Name + "Count", string.Empty);
+				S.m_UseConditionCheckMessage = CheckMessage;
+				S.m_UseMessage = UseMessage;
+				S.m_UseFailMessage = Name + "UseFailed";
+				S.m_UseBasicEffect = Effect(Name + "UseEffect", 0.5f, s_UILayer);
+			});
+		}
+
+		private static void LoadLevelButton(GameObject Parent, string Name, string Scene, UIPanel Loading, SpriteText LoadingText, UIPanel Dismiss, AudioMix Mix, EndOfRoundHandler Handler, string EndMethod)
 		{
 			Add<UILoadLevelButton>(Button(Parent, Name).gameObject, B =>
 			{
@@ -97,7 +105,7 @@ namespace Example
 				B.m_DelayBeforeLoad = 0.5f;
 				B.m_LoadingAudioMix = Mix;
 				B.m_ScriptWithExtraMethodToInvoke = Handler;
-				B.m_ExtraMethodToInvoke = "EndEndOfRound";
+				B.m_ExtraMethodToInvoke = EndMethod;
 			});
 		}
 

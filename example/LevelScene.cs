@@ -35,8 +35,9 @@ namespace Example
 			{
 				List<SwarmItemManager.PrefabItem> Items = new List<SwarmItemManager.PrefabItem>();
 				Items.Add(PrefabItem(s_WarriorPrefab.gameObject, 30, 10));
-				Items.Add(PrefabItem(s_GermPrefab.gameObject, 60, 20));
-				Items.Add(PrefabItem(s_CoatingPrefab.gameObject, 40, 10));
+				// Each member of the germs' population group can reach the group's limit.
+				Items.Add(PrefabItem(s_GermPrefab.gameObject, 80, 20));
+				Items.Add(PrefabItem(s_CoatingPrefab.gameObject, 80, 10));
 				foreach (GameObject Effect in s_EffectPrefabs)
 				{
 					Items.Add(PrefabItem(Effect, 200, 4));

@@ -135,14 +135,15 @@ namespace Example
 			}
 			AutoSpriteControlBase Control = Target.GetComponent<AutoSpriteControlBase>();
 			TBTap TapComponent = Target.GetComponent<TBTap>();
-			if (null != Control)
-			{
-				Control.Tap();
-			}
-			else if (null != TapComponent)
+			// A TBTap answers a finger on its object before the control that a script may require there.
+			if (null != TapComponent)
 			{
 				Vector3 Viewport = null != Camera.main ? Camera.main.WorldToViewportPoint(Target.transform.position) : Vector3.zero;
 				TapComponent.RaiseTap(0, new Vector2(Viewport.x * Screen.width, Viewport.y * Screen.height));
+			}
+			else if (null != Control)
+			{
+				Control.Tap();
 			}
 			else
 			{

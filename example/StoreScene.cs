@@ -1,5 +1,5 @@
 // Scene-StoreUI: the main menu with the player's coins, the patient list, the store, the audio
-// settings, the Facebook panels and friend list, and the buttons that load the levels.
+// settings, the Facebook panels and friend list; a patient's organ loads its level.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,7 +12,6 @@ namespace Example
 		private static void Store()
 		{
 			UICamera("StoreCamera", 0.0f, true);
-			AudioMix MenuMix = Add<AudioMix>(Make("MenuMix", null), M => M.m_Music = new AudioClip("MenuMusic", 60.0f));
 			AudioMix LevelMix = Add<AudioMix>(Make("LevelMix", null), M => M.m_Music = new AudioClip("LevelMusic", 90.0f));
 			Add<MoveToFinger>(Make("FingerMarker", null, 0.0f, 0.0f, -10.0f));
 
@@ -23,11 +22,14 @@ namespace Example
 
 			Add<EndGamesAPIPlayerProfileIgcAmountDisplay>(Menu, D => { D.m_IgcAmountText = Text(Menu, "Coins", string.Empty); D.m_FormatString = "{0:N0} coins"; });
 
-			// The patients, and the buttons that step through them.
+			// The patients, and the buttons that step through them. Tapping a patient's organ plays
+			// that organ's level for that patient.
+			UIPanel Loading = Panel(Manager, "LoadingPanel");
+			SpriteText LoadingText = Text(Loading.gameObject, "LoadingText", string.Empty);
 			UIScrollList PatientList = Add<UIScrollList>(Make("PatientList", Menu, -10.0f, 10.0f), L => L.itemSpacing = 6.0f);
 			Add<UIPatientDisplayList>(PatientList.gameObject, L =>
 			{
-				L.m_PatientDisplayPrefab = PatientDisplayPrefab();
+				L.m_PatientDisplayPrefab = PatientDisplayPrefab(Loading, LoadingText, MainMenu, LevelMix);
 				L.m_PatientPhotoSideSize = 4.0f;
 				L.m_StockPhotoTexture = new Texture2D(128, 128) { name = "StockPhoto" };
 				L.m_LoadingTexture = new Texture2D(64, 64) { name = "LoadingPhoto" };
@@ -35,29 +37,11 @@ namespace Example
 			Add<UIScrollListButton>(Button(Menu, "PatientsBack").gameObject, B => { B.m_ScrollList = PatientList; B.m_Direction = UIScrollListButton.Direction.Backward; });
 			Add<UIScrollListButton>(Button(Menu, "PatientsForward").gameObject, B => { B.m_ScrollList = PatientList; B.m_Direction = UIScrollListButton.Direction.Forward; });
 
-			// The levels.
-			UIPanel Loading = Panel(Manager, "LoadingPanel");
-			SpriteText LoadingText = Text(Loading.gameObject, "LoadingText", string.Empty);
-			for (int Organ = 0; Organ < GameConstants.s_NumOrgans; ++Organ)
-			{
-				string Level = s_LevelNames[Organ];
-				Add<UILoadLevelButton>(Button(Menu, "Play" + Level.Substring("Level-".Length)).gameObject, B =>
-				{
-					B.m_LoadingPanel = Loading;
-					B.m_PanelToDismiss = MainMenu;
-					B.m_LoadingPanelSpriteText = LoadingText;
-					B.m_LoadingTexts = new[] { "Scrubbing in...", "Sharpening flagella...", "Counting germs..." };
-					B.m_SceneToLoad = Level;
-					B.m_DelayBeforeLoad = 1.0f;
-					B.m_LoadingAudioMix = LevelMix;
-				});
-			}
-
 			// The store.
 			UIPanel Purchasing = Panel(Manager, "PurchasingPanel");
 			BasicEffect BuySuccess = Effect("BuySuccessEffect", 0.5f, s_UILayer);
 			BasicEffect BuyFailure = Effect("BuyFailureEffect", 0.5f, s_UILayer);
-			foreach (int OptionID in new[] { 200, 201, 202, 210, 220 })
+			foreach (int OptionID in new[] { 200, 201, 202, 210, 211, 220 })
 			{
 				StoreItem(Menu, "Item" + OptionID, OptionID, 210 == OptionID, Purchasing, BuySuccess, BuyFailure, Effect("UseEffect", 0.5f, s_UILayer));
 			}
@@ -152,8 +136,8 @@ namespace Example
 		}
 
 		// A row of the patient list: photo, details, the organs (tapping one picks that patient's
-		// organ) and the new-patient button.
-		private static UIPatientDisplay PatientDisplayPrefab()
+		// organ and loads its level) and the new-patient button.
+		private static UIPatientDisplay PatientDisplayPrefab(UIPanel Loading, SpriteText LoadingText, UIPanel MainMenu, AudioMix LevelMix)
 		{
 			return Engine.Prefab(() =>
 			{
@@ -175,6 +159,17 @@ namespace Example
 					Box(OrganGameObject, 4.0f, 4.0f);
 					Add<TBTap>(OrganGameObject);
 					Organs[Organ] = Add<UIPatientOrganDisplay>(OrganGameObject, D => D.m_OrganHealthSpriteText = Add<SpriteText>(OrganGameObject));
+					string Level = s_LevelNames[Organ];
+					Add<UILoadLevelButton>(OrganGameObject, B =>
+					{
+						B.m_LoadingPanel = Loading;
+						B.m_PanelToDismiss = MainMenu;
+						B.m_LoadingPanelSpriteText = LoadingText;
+						B.m_LoadingTexts = new[] { "Scrubbing in...", "Sharpening flagella...", "Counting germs..." };
+						B.m_SceneToLoad = Level;
+						B.m_DelayBeforeLoad = 1.0f;
+						B.m_LoadingAudioMix = LevelMix;
+					});
 				}
 				Display.m_MouthOrganDisplay = Organs[0];
 				Display.m_StomachOrganDisplay = Organs[1];

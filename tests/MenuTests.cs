@@ -6,7 +6,7 @@ using Xunit;
 public class MenuGameTests
 {
 	public const string ToStore = "wait 6;tap FacebookPromptCancel;wait 1";
-	public const string ToLevel = ToStore + ";tap PlayMouth;wait 5";
+	public const string ToLevel = ToStore + ";tap Mouth;wait 5";
 
 	// What each show printed, up to the next command.
 	public static string[] Shows(string Output)
@@ -49,6 +49,21 @@ public class MenuGameTests
 	}
 
 	[Fact]
+	public void ThePauseButtonBringsInThePausePanelAndPausesTheWorldUntilTheResumeButton()
+	{
+		using (Game TheGame = new Game())
+		{
+			string[] Shown = Shows(TheGame.Run(ToLevel + ";tap TutorialOK;wait 2;tap PauseButton;wait 1;show;wait 2;show;tap ResumeButton;wait 1;show;wait 2;show"));
+			Assert.Contains("panel HUDPanelManager: PausePanel", Shown[0]);
+			Assert.NotEmpty(Warriors(Shown[0]));
+			Assert.Equal(Warriors(Shown[0]), Warriors(Shown[1]));
+			Assert.Contains("panel HUDPanelManager: GameplayPanel", Shown[2]);
+			Assert.Contains("button PauseButton: enabled", Shown[2]);
+			Assert.NotEqual(Warriors(Shown[2]), Warriors(Shown[3]));
+		}
+	}
+
+	[Fact]
 	public void AMessageBoxShowsItsTextAndCallsBackOnAcceptOrCancel()
 	{
 		using (Game TheGame = new Game())
@@ -71,7 +86,7 @@ public class MenuGameTests
 			string Muted = TheGame.Run(ToStore + ";tap MuteMusic;wait 1;show");
 			Assert.Contains("Audio on, music muted", Muted);
 			Assert.Contains("button MuteMusic: enabled, state 1", Muted);
-			string Output = TheGame.Run(ToStore + ";show;tap MuteAudio;wait 1;show;tap PlayMouth;wait 1");
+			string Output = TheGame.Run(ToStore + ";show;tap MuteAudio;wait 1;show;tap Mouth;wait 1");
 			string[] Again = Shows(Output);
 			Assert.Contains("button MuteMusic: enabled, state 1", Again[0]);
 			Assert.Contains("button MuteAudio: enabled, state 1", Again[1]);
@@ -86,11 +101,11 @@ public class MenuGameTests
 	{
 		using (Game TheGame = new Game())
 		{
-			string Output = TheGame.Run(ToStore + ";tap PlayStomach;wait 1;show;wait 2;show;wait 3;tap TutorialOK;wait 1;show;tap RetryButton;wait 2;show");
+			string Output = TheGame.Run(ToStore + ";tap Stomach;wait 1;show;wait 2;show;wait 3;tap TutorialOK;wait 1;show;tap RetryButton;wait 2;show");
 			string[] Loading = Shows(Output);
 			Assert.Matches("text LoadingText: (Scrubbing in|Sharpening flagella|Counting germs)...", Loading[0]);
 			Assert.Contains("scenes: Scene-StoreUI", Loading[0]);
-			Assert.DoesNotContain("button PlayMouth", Loading[0]);
+			Assert.DoesNotContain("button Mouth", Loading[0]);
 			Assert.Contains("scenes: Level-Stomach", Loading[1]);
 			Assert.Contains("text CloneRate: Clone rate x1.", Loading[2]);
 			Assert.DoesNotContain("text CloneRate: Clone rate x1.0", Loading[2]);
@@ -121,7 +136,7 @@ public class MenuGameTests
 			string[] Shown = Shows(TheGame.Run("wait 1;show;wait 2;show;wait 3;tap FacebookPromptCancel;wait 1;show"));
 			Assert.Contains("bar SplashProgress: 0.20", Shown[0]);
 			Assert.Contains("bar SplashProgress: 0.60", Shown[1]);
-			Assert.Contains("button PlayMouth", Shown[2]);
+			Assert.Contains("button Mouth", Shown[2]);
 			Assert.DoesNotContain("AppStore", Shown[2]);
 		}
 	}

@@ -37,7 +37,7 @@ public class StoreGameTests
 		using (Game TheGame = new Game())
 		{
 			string Output = TheGame.Run(MenuGameTests.ToStore + ";tap Item210Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;tap Item210Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;show;"
-				+ "tap PlayMouth;wait 5;tap TutorialOK;wait 8;show;tap UseBomb;wait 0.1;show");
+				+ "tap Mouth;wait 5;tap TutorialOK;wait 8;show;tap UseBomb;wait 0.1;show");
 			string[] Shown = MenuGameTests.Shows(Output);
 			Assert.Contains("text Item210Count: x2", Shown[0]);
 			Assert.Contains("text BombCount: x2", Shown[1]);
@@ -47,6 +47,25 @@ public class StoreGameTests
 			int Before = Shown[1].Split("world Germ(Clone)").Length;
 			Assert.True(Before > 2);
 			Assert.True(Shown[2].Split("world Germ(Clone)").Length < Before);
+		}
+	}
+
+	[Fact]
+	public void ReinforcementsBoughtInTheStoreCallTheLevelsReinforcementSpawnerOnceItCanSpawn()
+	{
+		using (Game TheGame = new Game())
+		{
+			string Output = TheGame.Run(MenuGameTests.ToStore + ";tap Item211Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;tap Item211Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;"
+				+ "tap Mouth;wait 5;tap TutorialOK;wait 10;show;tap UseReinforcements;wait 4;show;tap UseReinforcements;wait 4;show");
+			string[] Shown = MenuGameTests.Shows(Output);
+			Func<string, int> Warriors = Lines => Lines.Split("world Warrior(Clone)").Length - 1;
+			Assert.Contains("text ReinforcementsCount: x2", Shown[0]);
+			Assert.Equal(12, Warriors(Shown[0]));
+			Assert.Contains("text ReinforcementsCount: x1", Shown[1]);
+			Assert.Equal(18, Warriors(Shown[1]));
+			Assert.Single(Output.Split("Flurry: UseItem Type=0, OptionID=211, Option=Reinforcements").Skip(1));
+			Assert.Contains("text ReinforcementsCount: x1", Shown[2]);
+			Assert.Equal(18, Warriors(Shown[2]));
 		}
 	}
 }

@@ -814,14 +814,14 @@ namespace UnityEngine
 			s_Invokes.RemoveAll(Entry => Entry.m_Owner == (object)Owner && (null == MethodName || Entry.m_MethodName == MethodName));
 		}
 
+		// An invoke with no delay made by an invoked method runs in the same pass, before a load
+		// replaces its scene.
 		private static void RunInvokes()
 		{
-			foreach (InvokeEntry Looper in s_Invokes.ToArray())
+			List<InvokeEntry> Seen = new List<InvokeEntry>();
+			for (InvokeEntry Looper; null != (Looper = s_Invokes.Find(Entry => !Seen.Contains(Entry)));)
 			{
-				if (!s_Invokes.Contains(Looper))
-				{
-					continue;
-				}
+				Seen.Add(Looper);
 				if (Looper.m_Owner.m_IsDestroyed)
 				{
 					s_Invokes.Remove(Looper);
