@@ -39,8 +39,10 @@ public class ApiGameTests
 			Assert.Contains("Warning: Using initial data due to internet issues", FirstInstall);
 			Assert.Contains("Warning: EndAPI:LoadNewsError: Response empty", FirstInstall);
 			Assert.Contains("scenes: Scene-StoreUI", FirstInstall);
-			Assert.Contains("text Item202Title: Unavailable", FirstInstall);
-			Assert.Contains("text Item201Title: Armored Warriors", FirstInstall);
+			foreach (string Cost in new[] { "Item200IgcCost: 500", "Item201IgcCost: 2,000", "Item202IgcCost: 300", "Item210IgcCost: 100", "Item211IgcCost: 150", "Item220IapCost: $0.99" })
+			{
+				Assert.Contains("text " + Cost, FirstInstall);
+			}
 
 			using (Api Server = new Api())
 			{
@@ -51,6 +53,31 @@ public class ApiGameTests
 			Assert.Contains("EndApiCacheRequest: " + Url + "/options", Cached);
 			Assert.DoesNotContain("Using initial data", Cached);
 			Assert.Contains("text Item202Title: Titanium Armor", Cached);
+		}
+	}
+
+	[Fact]
+	public void AStartThatTheServerRefusesReachesTheMenuWithTheFirstInstallOptionsAndKeepsNoErrorAnswer()
+	{
+		using (Game TheGame = new Game())
+		{
+			string Refused;
+			using (Api Server = new Api("wrong"))
+			{
+				Refused = TheGame.Run(MenuGameTests.ToStore + ";show", "--api", Server.Url);
+			}
+			Assert.Contains("Error: 401 Unauthorized", Refused);
+			Assert.Contains("Warning: Using initial data due to internet issues", Refused);
+			Assert.Contains("panel PanelManager: MainMenuPanel", Refused);
+			Assert.Contains("text Item202IgcCost: 300", Refused);
+
+			using (Api Server = new Api())
+			{
+				string Loaded = TheGame.Run(MenuGameTests.ToStore + ";show", "--api", Server.Url);
+				Assert.DoesNotContain("Using initial data", Loaded);
+				Assert.DoesNotContain("Error", Loaded);
+				Assert.Contains("text Item202Title: Titanium Armor", Loaded);
+			}
 		}
 	}
 
@@ -162,7 +189,7 @@ public class ApiTests : EngineTest
 			Assert.Equal(new[] { 100, 200, 201, 202 }, Upgrades.Keys.OrderBy(K => K));
 			Dictionary<int, Option> All = null;
 			Messenger<Dictionary<int, Option>>.BroadcastToAllListeners("EndAPI:GetAllOptions", ref All);
-			Assert.Equal(23, All.Count);
+			Assert.Equal(24, All.Count);
 
 			Assert.True(HasOption(100));
 			Assert.False(HasOption(202));
@@ -317,12 +344,10 @@ public class ApiTests : EngineTest
 	{
 		using (Api Server = new Api())
 		{
-			string Error = null;
-			Callback<string> OnError = (ref string Message) => Error = Message;
 			EndGamesAPI Refused = MakeApi(Server.Url, A => { A.m_SecretKey = "wrong"; A.m_NewsLoading = EndGamesAPI.LoadStyle.NONE; A.m_CacheOptions = false; });
-			Messenger<string>.AddListener(Refused.gameObject, "EndAPI:LoadOptionsError", OnError);
 			Engine.Run(0.5f);
-			Assert.Equal("Unauthorized", Error);
+			Assert.Contains("Error: 401 Unauthorized", Printed);
+			Assert.Contains("Warning: Using initial data due to internet issues", Printed);
 			UnityEngine.Object.DestroyImmediate(Refused.gameObject);
 
 			MakeApi(Server.Url, A => A.m_NewsLoading = EndGamesAPI.LoadStyle.NONE);

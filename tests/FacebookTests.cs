@@ -30,10 +30,12 @@ public class FacebookGameTests
 	{
 		string AccountFile = Path.GetTempFileName();
 		File.WriteAllText(AccountFile, Account);
+		using (Api Server = new Api())
 		using (Game TheGame = new Game())
 		{
 			string Output = TheGame.Run("wait 6;tap FacebookPromptConnect;wait 2;show;tap NewPatient#2;wait 2;show;select FriendList 0;show;tap SelectFriend;wait 1;tap MessageBox_ReplacePatientYes;wait 2;show;"
-				+ "tap NewPatient#0;wait 2;show;select FriendList 0;tap SelectFriend;wait 1;tap MessageBox_ReplacePatientYes;wait 2;show;tap FriendFailureOK;wait 1;show", "--facebook", AccountFile);
+				+ "tap NewPatient#0;wait 2;show;select FriendList 0;tap SelectFriend;wait 1;tap MessageBox_ReplacePatientYes;wait 2;show;tap FriendFailureOK;wait 1;show", "--api", Server.Url, "--facebook", AccountFile);
+			Assert.DoesNotContain("Error", Output);
 			string[] Shown = MenuGameTests.Shows(Output);
 			Assert.Contains("Storing id:1000", Output);
 			Assert.Contains("panel PanelManager: MainMenuPanel", Shown[0]);
@@ -52,10 +54,15 @@ public class FacebookGameTests
 			Assert.Contains("panel PanelManager: MainMenuPanel", Shown[6]);
 			Assert.Contains("text PatientName: Polly Plaque", Shown[6]);
 
-			string[] Again = MenuGameTests.Shows(TheGame.Run("wait 6;show;tap NewPatient#1;wait 1;show;tap FacebookPromptConnect;wait 3;show", "--facebook", AccountFile));
+			string Kept = TheGame.Run("wait 9;show;tap NewPatient#1;wait 2;show", "--facebook", AccountFile);
+			string[] Again = MenuGameTests.Shows(Kept);
+			Assert.Contains("FacebookConnect: Logging in...", Kept);
+			Assert.DoesNotContain("FacebookPromptPanel", Kept);
 			Assert.Contains("panel PanelManager: MainMenuPanel", Again[0]);
-			Assert.Contains("panel PanelManager: FacebookPromptPanel", Again[1]);
-			Assert.Contains("panel PanelManager: FriendsPanel", Again[2]);
+			Assert.Contains("button FacebookBadge: enabled", Again[0]);
+			Assert.DoesNotContain("ConnectButton", Again[0]);
+			Assert.Contains("panel PanelManager: FriendsPanel", Again[1]);
+			Assert.Contains("button ConnectButton: enabled", TheGame.Run("wait 6;show"));
 		}
 		File.Delete(AccountFile);
 	}

@@ -43,13 +43,13 @@ public sealed class Api : IDisposable
 	public readonly string Url;
 	private readonly WebApplication m_App;
 
-	public Api()
+	public Api(string Secret = ApiServer.s_DefaultSecret)
 	{
 		TcpListener Probe = new TcpListener(IPAddress.Loopback, 0);
 		Probe.Start();
 		Url = "http://127.0.0.1:" + ((IPEndPoint)Probe.LocalEndpoint).Port;
 		Probe.Stop();
-		m_App = ApiServer.Create(Url, ApiServer.s_DefaultKey, ApiServer.s_DefaultSecret, Path.Combine(AppContext.BaseDirectory, "Data"));
+		m_App = ApiServer.Create(Url, ApiServer.s_DefaultKey, Secret, Path.Combine(AppContext.BaseDirectory, "Data"));
 		m_App.StartAsync().Wait();
 	}
 

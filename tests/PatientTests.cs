@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -119,132 +116,93 @@ public class PatientTests : EngineTest
 		Assert.Equal("Name: Old, DOB: 1/1/0001, Gender: Unknown, FacebookFriendID: -1", GetPatient(3).ToString());
 	}
 
-	// Serves a 200 by 100 PNG picture (its header is all a picture's size needs) on a free port.
-	private sealed class PictureServer : IDisposable
-	{
-		public readonly string Url;
-		private readonly HttpListener m_Listener = new HttpListener();
-
-		public PictureServer()
-		{
-			TcpListener Probe = new TcpListener(IPAddress.Loopback, 0);
-			Probe.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)Probe.LocalEndpoint).Port + "/";
-			Probe.Stop();
-			m_Listener.Prefixes.Add(Url);
-			m_Listener.Start();
-			new Thread(() =>
-			{
-				byte[] Picture = { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 200, 0, 0, 0, 100, 8, 6, 0, 0, 0 };
-				while (m_Listener.IsListening)
-				{
-					try
-					{
-						HttpListenerContext Context = m_Listener.GetContext();
-						Context.Response.OutputStream.Write(Picture, 0, Picture.Length);
-						Context.Response.Close();
-					}
-					catch (HttpListenerException)
-					{
-					}
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose()
-		{
-			m_Listener.Stop();
-		}
-	}
-
 	[Fact]
 	public void ThePatientListShowsEachPatientsDetailsOrgansAndPhoto()
 	{
-		using (PictureServer Pictures = new PictureServer())
+		FacebookAndroid.setAccount(FacebookGameTests.Account);
+		Make<EndGamesAPI>("EndGamesAPI", A =>
 		{
-			Make<EndGamesAPI>("EndGamesAPI", A =>
+			A.m_ApiUrl = "http://127.0.0.1:1/";
+			A.m_OptionsLoading = EndGamesAPI.LoadStyle.PRELOAD;
+			A.m_FirstInstallCache = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "FirstInstallOptions.json"));
+		});
+		Engine.Run(0.5f);
+		EndGamesAPIUtilities.SetOptionProgress(GameConstants.s_PatientOrganHealthOptionIDs[0, 1], 0.9f);
+		EndGamesAPIUtilities.SetOptionProgress(GameConstants.s_PatientOrganHealthOptionIDs[0, 2], 0.6f);
+		SetPatient(0, new PatientData("Polly", new DateTime(1990, 3, 14), string.Empty, SocialNetworkInterface.Facebook_GetFriendProfilePictureURL(new SocialNetworkInterface.FacebookFriend { ID = 1002 }), -1L));
+		SetPatient(1, new PatientData("Gus", GameConstants.s_UnknownDate, "male", SocialNetworkInterface.Facebook_GetFriendProfilePictureURL(new SocialNetworkInterface.FacebookFriend { ID = 1234 }), -1L));
+		SetPatient(2, new PatientData("Ilene", new DateTime(1982, 11, 30), "female", string.Empty, -1L));
+
+		Texture2D Stock = new Texture2D(64, 32);
+		Texture2D Loading = new Texture2D(32, 32);
+		UIPatientDisplay Row = Engine.Prefab(() =>
+		{
+			GameObject Prefab = new GameObject("Row");
+			Prefab.AddComponent<UIListItemContainer>();
+			UIPatientDisplay Display = Prefab.AddComponent<UIPatientDisplay>();
+			Display.m_Photo = Prefab.AddComponent<SimpleSprite>();
+			Display.m_NameSpriteText = new GameObject("Name").AddComponent<SpriteText>();
+			Display.m_GenderSpriteText = new GameObject("Gender").AddComponent<SpriteText>();
+			Display.m_DateOfBirthSpriteText = new GameObject("Birth").AddComponent<SpriteText>();
+			Display.m_StomachPackedSprite = new GameObject("StomachIcon").AddComponent<PackedSprite>();
+			Display.m_StomachOrganDisplay = new GameObject("Stomach").AddComponent<UIPatientOrganDisplay>();
+			Display.m_StomachOrganDisplay.m_OrganHealthSpriteText = Display.m_StomachOrganDisplay.gameObject.AddComponent<SpriteText>();
+			Display.m_SmallIntestineOrganDisplay = new GameObject("SmallIntestine").AddComponent<UIPatientOrganDisplay>();
+			Display.m_SmallIntestineOrganDisplay.m_OrganHealthSpriteText = Display.m_SmallIntestineOrganDisplay.gameObject.AddComponent<SpriteText>();
+			foreach (Transform Part in new Component[] { Display.m_NameSpriteText, Display.m_GenderSpriteText, Display.m_DateOfBirthSpriteText, Display.m_StomachPackedSprite, Display.m_StomachOrganDisplay, Display.m_SmallIntestineOrganDisplay }.Select(C => C.transform))
 			{
-				A.m_ApiUrl = "http://127.0.0.1:1/";
-				A.m_OptionsLoading = EndGamesAPI.LoadStyle.PRELOAD;
-				A.m_FirstInstallCache = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "FirstInstallOptions.json"));
-			});
-			Engine.Run(0.5f);
-			EndGamesAPIUtilities.SetOptionProgress(GameConstants.s_PatientOrganHealthOptionIDs[0, 1], 0.9f);
-			EndGamesAPIUtilities.SetOptionProgress(GameConstants.s_PatientOrganHealthOptionIDs[0, 2], 0.6f);
-			SetPatient(0, new PatientData("Polly", new DateTime(1990, 3, 14), string.Empty, Pictures.Url + "polly.png", -1L));
-			SetPatient(1, new PatientData("Gus", GameConstants.s_UnknownDate, "male", "http://127.0.0.1:1/gus.png", -1L));
-			SetPatient(2, new PatientData("Ilene", new DateTime(1982, 11, 30), "female", string.Empty, -1L));
+				Part.parent = Prefab.transform;
+			}
+			Display.m_NewPatientButton = Prefab.AddComponent<UIButton>();
+			Display.m_MediumHealthRatio = 0.5f;
+			Display.m_MediumHealthColor = new Color(1, 1, 0);
+			Display.m_HighHealthRatio = 0.8f;
+			Display.m_HighHealthColor = new Color(0, 1, 0);
+			return Prefab;
+		}).GetComponent<UIPatientDisplay>();
+		UIScrollList List = Make<UIScrollList>("Patients", L => L.gameObject.AddComponent<UIPatientDisplayList>().m_PatientDisplayPrefab = Row);
+		UIPatientDisplayList Patients = List.GetComponent<UIPatientDisplayList>();
+		Patients.m_StockPhotoTexture = Stock;
+		Patients.m_LoadingTexture = Loading;
+		Patients.m_PatientPhotoSideSize = 4.0f;
 
-			Texture2D Stock = new Texture2D(64, 64);
-			Texture2D Loading = new Texture2D(32, 32);
-			UIPatientDisplay Row = Engine.Prefab(() =>
-			{
-				GameObject Prefab = new GameObject("Row");
-				Prefab.AddComponent<UIListItemContainer>();
-				UIPatientDisplay Display = Prefab.AddComponent<UIPatientDisplay>();
-				Display.m_Photo = Prefab.AddComponent<SimpleSprite>();
-				Display.m_NameSpriteText = new GameObject("Name").AddComponent<SpriteText>();
-				Display.m_GenderSpriteText = new GameObject("Gender").AddComponent<SpriteText>();
-				Display.m_DateOfBirthSpriteText = new GameObject("Birth").AddComponent<SpriteText>();
-				Display.m_StomachPackedSprite = new GameObject("StomachIcon").AddComponent<PackedSprite>();
-				Display.m_StomachOrganDisplay = new GameObject("Stomach").AddComponent<UIPatientOrganDisplay>();
-				Display.m_StomachOrganDisplay.m_OrganHealthSpriteText = Display.m_StomachOrganDisplay.gameObject.AddComponent<SpriteText>();
-				Display.m_SmallIntestineOrganDisplay = new GameObject("SmallIntestine").AddComponent<UIPatientOrganDisplay>();
-				Display.m_SmallIntestineOrganDisplay.m_OrganHealthSpriteText = Display.m_SmallIntestineOrganDisplay.gameObject.AddComponent<SpriteText>();
-				foreach (Transform Part in new Component[] { Display.m_NameSpriteText, Display.m_GenderSpriteText, Display.m_DateOfBirthSpriteText, Display.m_StomachPackedSprite, Display.m_StomachOrganDisplay, Display.m_SmallIntestineOrganDisplay }.Select(C => C.transform))
-				{
-					Part.parent = Prefab.transform;
-				}
-				Display.m_NewPatientButton = Prefab.AddComponent<UIButton>();
-				Display.m_MediumHealthRatio = 0.5f;
-				Display.m_MediumHealthColor = new Color(1, 1, 0);
-				Display.m_HighHealthRatio = 0.8f;
-				Display.m_HighHealthColor = new Color(0, 1, 0);
-				return Prefab;
-			}).GetComponent<UIPatientDisplay>();
-			UIScrollList List = Make<UIScrollList>("Patients", L => L.gameObject.AddComponent<UIPatientDisplayList>().m_PatientDisplayPrefab = Row);
-			UIPatientDisplayList Patients = List.GetComponent<UIPatientDisplayList>();
-			Patients.m_StockPhotoTexture = Stock;
-			Patients.m_LoadingTexture = Loading;
-			Patients.m_PatientPhotoSideSize = 4.0f;
+		Engine.Frame();
+		Assert.Equal(4, List.Count);
+		UIPatientDisplay[] Rows = Enumerable.Range(0, 4).Select(Index => List.GetItem(Index).gameObject.GetComponent<UIPatientDisplay>()).ToArray();
+		Assert.Equal("Polly", Rows[0].m_NameSpriteText.Text);
+		Assert.Equal("Unknown", Rows[0].m_GenderSpriteText.Text);
+		Assert.Equal("3/14/1990", Rows[0].m_DateOfBirthSpriteText.Text);
+		Assert.Equal("Unknown", Rows[1].m_DateOfBirthSpriteText.Text);
+		Assert.Equal("Good", Rows[0].m_StomachOrganDisplay.m_OrganHealthSpriteText.Text);
+		Assert.Equal(new Color(0, 1, 0).ToString(), Rows[0].m_StomachPackedSprite.Color.ToString());
+		Assert.Equal("Medium", Rows[0].m_SmallIntestineOrganDisplay.m_OrganHealthSpriteText.Text);
+		Assert.Equal("Low", Rows[1].m_StomachOrganDisplay.m_OrganHealthSpriteText.Text);
+		Assert.Same(Loading, Rows[0].m_Photo.m_Texture);
+		Assert.Same(Stock, Rows[2].m_Photo.m_Texture);
+		Assert.Equal(4.0f, Rows[2].m_Photo.width);
+		Assert.Equal(2.0f, Rows[2].m_Photo.height);
+		Engine.Frame();
+		Assert.Equal(200, Rows[0].m_Photo.m_Texture.width);
+		Assert.Equal(4.0f, Rows[0].m_Photo.height);
+		Assert.Same(Loading, Rows[1].m_Photo.m_Texture);
+		Assert.Contains("Error: Patients: 404 Not Found", Printed);
 
-			Engine.Frame();
-			Assert.Equal(4, List.Count);
-			UIPatientDisplay[] Rows = Enumerable.Range(0, 4).Select(Index => List.GetItem(Index).gameObject.GetComponent<UIPatientDisplay>()).ToArray();
-			Assert.Equal("Polly", Rows[0].m_NameSpriteText.Text);
-			Assert.Equal("Unknown", Rows[0].m_GenderSpriteText.Text);
-			Assert.Equal("3/14/1990", Rows[0].m_DateOfBirthSpriteText.Text);
-			Assert.Equal("Unknown", Rows[1].m_DateOfBirthSpriteText.Text);
-			Assert.Equal("Good", Rows[0].m_StomachOrganDisplay.m_OrganHealthSpriteText.Text);
-			Assert.Equal(new Color(0, 1, 0).ToString(), Rows[0].m_StomachPackedSprite.Color.ToString());
-			Assert.Equal("Medium", Rows[0].m_SmallIntestineOrganDisplay.m_OrganHealthSpriteText.Text);
-			Assert.Equal("Low", Rows[1].m_StomachOrganDisplay.m_OrganHealthSpriteText.Text);
-			Assert.Same(Loading, Rows[0].m_Photo.m_Texture);
-			Assert.Same(Stock, Rows[2].m_Photo.m_Texture);
-			Assert.Equal(4.0f, Rows[2].m_Photo.width);
-			Engine.Frame();
-			Assert.Equal(200, Rows[0].m_Photo.m_Texture.width);
-			Assert.Equal(2.0f, Rows[0].m_Photo.height);
-			Assert.Same(Loading, Rows[1].m_Photo.m_Texture);
-			Assert.Contains("Error: Patients: ", Printed);
+		SetPatient(3, new PatientData("Cole", new DateTime(1960, 1, 1), "male", string.Empty, -1L));
+		int Refreshed = 3;
+		Messenger<int>.BroadcastToAllListeners("PatientDisplayListUpdatePatientData", ref Refreshed);
+		Assert.Equal("Cole", Rows[3].m_NameSpriteText.Text);
 
-			SetPatient(3, new PatientData("Cole", new DateTime(1960, 1, 1), "male", string.Empty, -1L));
-			int Refreshed = 3;
-			Messenger<int>.BroadcastToAllListeners("PatientDisplayListUpdatePatientData", ref Refreshed);
-			Assert.Equal("Cole", Rows[3].m_NameSpriteText.Text);
-
-			List<string> Heard = new List<string>();
-			GameObject Listener = new GameObject("Listener");
-			Messenger<MonoBehaviour, string>.AddListener(Listener, "FacebookPromptConnectWithCallback", (ref MonoBehaviour Script, ref string Method) => Heard.Add(Method));
-			Messenger<int>.AddListener(Listener, "OnRequestNewPatient", (ref int Index) => Heard.Add("patient " + Index));
-			Rows[2].m_NewPatientButton.Tap();
-			Engine.Frame();
-			FacebookAndroid.setAccount("{}");
-			FacebookAndroid.showLoginDialog();
-			Rows[2].m_NewPatientButton.Tap();
-			Engine.Frame();
-			FacebookAndroid.logout();
-			Assert.Equal(new[] { "RequestNewPatient", "patient 2" }, Heard);
-		}
+		List<string> Heard = new List<string>();
+		GameObject Listener = new GameObject("Listener");
+		Messenger<MonoBehaviour, string>.AddListener(Listener, "FacebookPromptConnectWithCallback", (ref MonoBehaviour Script, ref string Method) => Heard.Add(Method));
+		Messenger<int>.AddListener(Listener, "OnRequestNewPatient", (ref int Index) => Heard.Add("patient " + Index));
+		Rows[2].m_NewPatientButton.Tap();
+		Engine.Frame();
+		FacebookAndroid.setAccount("{}");
+		FacebookAndroid.showLoginDialog();
+		Rows[2].m_NewPatientButton.Tap();
+		Engine.Frame();
+		FacebookAndroid.logout();
+		Assert.Equal(new[] { "RequestNewPatient", "patient 2" }, Heard);
 	}
 }

@@ -255,6 +255,11 @@ namespace UnityEngine
 			s_Values[Key] = JsonSerializer.SerializeToElement(Value);
 		}
 
+		public static void DeleteKey(string Key)
+		{
+			s_Values.Remove(Key);
+		}
+
 		public static int GetInt(string Key)
 		{
 			JsonElement Value;

@@ -1,8 +1,10 @@
 // Stand-in of Unity's WWW and WWWForm: a real HTTP request (made at once, blocking) that gives the
-// response's text, bytes, error and a texture of the downloaded picture's size, and a form that
-// posts its fields URL-encoded.
+// response's text, bytes, error and a texture of the downloaded picture's size (as on the device, an
+// error status leaves text and bytes empty and gives the status as the error), and a form that
+// posts its fields URL-encoded. A host that a stand-in serves (Serve) is answered in process.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -14,8 +16,16 @@ namespace UnityEngine
 	{
 		private static HttpClient s_Client = new HttpClient() { Timeout = TimeSpan.FromSeconds(15) };
 
+		private static Dictionary<string, Func<Uri, byte[]>> s_ServedHosts = new Dictionary<string, Func<Uri, byte[]>>();
+
 		private byte[] m_Bytes = new byte[0];
 		private string m_Error;
+
+		/// A stand-in answers the requests to Host: the answer's bytes, or null for none (404).
+		public static void Serve(string Host, Func<Uri, byte[]> Answer)
+		{
+			s_ServedHosts[Host] = Answer;
+		}
 
 		public WWW(string Url) : this(Url, null, null)
 		{
@@ -25,6 +35,14 @@ namespace UnityEngine
 		{
 			try
 			{
+				Uri Address;
+				Func<Uri, byte[]> Answer;
+				if (Uri.TryCreate(Url, UriKind.Absolute, out Address) && s_ServedHosts.TryGetValue(Address.Host, out Answer))
+				{
+					m_Bytes = Answer(Address) ?? new byte[0];
+					m_Error = 0 == m_Bytes.Length ? "404 Not Found" : null;
+					return;
+				}
 				HttpRequestMessage Request = new HttpRequestMessage(null == PostData ? HttpMethod.Get : HttpMethod.Post, Url);
 				if (null != PostData)
 				{
@@ -36,12 +54,15 @@ namespace UnityEngine
 				}
 				using (HttpResponseMessage Response = s_Client.Send(Request))
 				{
-					MemoryStream Body = new MemoryStream();
-					Response.Content.ReadAsStream().CopyTo(Body);
-					m_Bytes = Body.ToArray();
 					if (!Response.IsSuccessStatusCode)
 					{
 						m_Error = (int)Response.StatusCode + " " + Response.ReasonPhrase;
+					}
+					else
+					{
+						MemoryStream Body = new MemoryStream();
+						Response.Content.ReadAsStream().CopyTo(Body);
+						m_Bytes = Body.ToArray();
 					}
 				}
 			}

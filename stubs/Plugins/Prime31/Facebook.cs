@@ -3,7 +3,9 @@
 // here. There is no Facebook to reach: the host hands in an account (the example's --facebook
 // file), a JSON object that maps the graph paths the game asks for ("me", "me/friends", a friend's
 // id) to their answers, with an optional "access_token". Logging in succeeds only with an account;
-// graph GETs answer from it; posts and dialogs are printed and succeed.
+// the session is kept in PlayerPrefs, as the device's SDK keeps it, and holds while that account is
+// there; graph GETs answer from it; posts and dialogs are printed and succeed. Facebook's picture
+// server answers in place of the network: a friend's picture is a blank placeholder picture.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,13 +13,42 @@ using UnityEngine;
 
 public class FacebookAndroid
 {
+	private const string s_SessionKey = "FacebookSession";
+
+	// A blank 200 by 200 GIF: the placeholder of a friend's picture.
+	private static readonly byte[] s_Picture = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 200, 0, 200, 0, 0x80, 0, 0, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
+		0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 0x02, 0x02, 0x44, 0x01, 0, 0x3B };
+
 	private static Hashtable s_Account;
-	private static bool s_IsSessionValid;
 
 	/// The host's Facebook account: the JSON text of its graph answers, or null for none.
 	public static void setAccount(string AccountJson)
 	{
 		s_Account = (null != AccountJson) ? MiniJSON.jsonDecode(AccountJson) as Hashtable : null;
+		WWW.Serve("graph.facebook.com", GetPicture);
+	}
+
+	// http://graph.facebook.com/ID/picture: the placeholder for a friend of the account, else nothing.
+	private static byte[] GetPicture(Uri Address)
+	{
+		string ID = Address.Segments.Length > 1 ? Address.Segments[1].TrimEnd('/') : string.Empty;
+		Hashtable Friends = null != s_Account ? s_Account["me/friends"] as Hashtable : null;
+		if (null != Friends && Friends["data"] is ArrayList)
+		{
+			foreach (Hashtable Friend in (ArrayList)Friends["data"])
+			{
+				if (ID == (string)Friend["id"])
+				{
+					return s_Picture;
+				}
+			}
+		}
+		return null;
+	}
+
+	private static string GetAccountToken()
+	{
+		return s_Account.ContainsKey("access_token") ? (string)s_Account["access_token"] : string.Empty;
 	}
 
 	public static void init(string AppID)
@@ -27,7 +58,7 @@ public class FacebookAndroid
 
 	public static bool isSessionValid()
 	{
-		return s_IsSessionValid;
+		return null != s_Account && PlayerPrefs.HasKey(s_SessionKey) && PlayerPrefs.GetString(s_SessionKey) == GetAccountToken();
 	}
 
 	public static void extendAccessToken()
@@ -36,7 +67,7 @@ public class FacebookAndroid
 
 	public static string getSessionToken()
 	{
-		return (s_IsSessionValid && s_Account.ContainsKey("access_token")) ? (string)s_Account["access_token"] : string.Empty;
+		return isSessionValid() ? GetAccountToken() : string.Empty;
 	}
 
 	public static void showLoginDialog()
@@ -51,18 +82,20 @@ public class FacebookAndroid
 			FacebookAndroidManager.authDidFail("No Facebook account on this device.");
 			return;
 		}
-		s_IsSessionValid = true;
+		PlayerPrefs.SetString(s_SessionKey, GetAccountToken());
+		PlayerPrefs.Save();
 		FacebookAndroidManager.authDidSucceed();
 	}
 
 	public static void logout()
 	{
-		s_IsSessionValid = false;
+		PlayerPrefs.DeleteKey(s_SessionKey);
+		PlayerPrefs.Save();
 	}
 
 	public static void graphRequest(string GraphPath, string HttpMethod, Dictionary<string, string> Parameters)
 	{
-		if (!s_IsSessionValid)
+		if (!isSessionValid())
 		{
 			FacebookAndroidManager.graphRequestDidFail("Not logged in.");
 		}
