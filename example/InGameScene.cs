@@ -1,5 +1,6 @@
 // Scene-InGameUI, which each level loads on top of itself: the HUD (health, populations, clone
-// rate, the bomb, the reinforcements and the pause button), the tutorial, the pause panel and the end of a round.
+// rate, the bomb, the reinforcements and the pause button), the tutorial, the pause panel and the
+// end of a round.
 using UnityEngine;
 
 namespace Example
