@@ -48,6 +48,7 @@ namespace Example
 			MessageBox(Manager, "MessageBox_ConfirmIapBuy", true);
 			MessageBox(Manager, "MessageBox_ConfirmIgcBuy", true);
 			MessageBox(Manager, "MessageBox_InsufficientIapFunds", true);
+			MessageBox(Manager, "MessageBox_InsufficientIgcFunds", true);
 			MessageBox(Manager, "MessageBox_IapBuyFailed", false);
 			GameObject AppStoreButton = Button(Menu, "AppStoreButton").gameObject;
 			Text(AppStoreButton, "AppStoreLabel", "Rate us on the App Store");

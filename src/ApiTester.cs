@@ -7,6 +7,11 @@ public class ApiTester : MonoBehaviour {
 		Messenger.AddListener(gameObject, "EndAPI:PreloadComplete", OnUserOptionsLoaded);
 	}
 	
+	void OnDisable()
+	{
+		Messenger.RemoveListener(gameObject, "EndAPI:PreloadComplete", OnUserOptionsLoaded);
+	}
+	
 	void OnUserOptionsLoaded ()
 	{
 		Debug.Log("Testing api");

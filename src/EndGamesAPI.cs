@@ -27,8 +27,8 @@ public class EndGamesAPI : MonoBehaviour
 	#region "Members Exposed to Unity Editor"
 	
 	// API location paths 
-	public string m_ApiUrl = "http://api.studio.example/";
-	public string m_DevApiUrl = "http://apid.studio.example/";
+	public string m_ApiUrl = "https://api.studio.example/";
+	public string m_DevApiUrl = "https://apid.studio.example/";
 	
 	// API Authorization info
 	public string m_ApiKey = string.Empty;
@@ -68,7 +68,7 @@ public class EndGamesAPI : MonoBehaviour
 	#endregion
 	
 	#region "Members Not Exposed To Unity Editor"
-	private bool m_Init;
+	private static EndGamesAPI s_Instance;		// the one that runs; a destroyed one compares equal to null
 	private bool m_Enabled;
 	
 	private Dictionary<string, float> m_LastUpdates = new Dictionary<string, float>(); // delays non-critical api calls to once per app session
@@ -103,10 +103,10 @@ public class EndGamesAPI : MonoBehaviour
 	#region "unity events"
 	void Awake ()
 	{
-		if (!m_Init)
+		if (null == s_Instance)
 		{
 			MonoBehaviour.DontDestroyOnLoad(gameObject);
-			m_Init = true;
+			s_Instance = this;
 		}
 		else
 		{
@@ -198,6 +198,7 @@ public class EndGamesAPI : MonoBehaviour
 		// start auto saving user options
 		if (m_SaveUserOptionsRemotely || m_SaveUserOptionsLocally)
 		{
+			CancelInvoke("SaveUserOptions");
 			InvokeRepeating("SaveUserOptions", m_SaveUserOptionsInterval, m_SaveUserOptionsInterval);
 		}
 	}
@@ -235,9 +236,9 @@ public class EndGamesAPI : MonoBehaviour
 		if (m_OptionsLoading == LoadStyle.PRELOAD || m_NewsLoading == LoadStyle.PRELOAD)
 		{
 			// first load any preloaded data
-			if (m_OptionsLoading == LoadStyle.PRELOAD) 	m_Preloading.Add(LoadType.OPTIONS);
-			if (m_NewsLoading == LoadStyle.PRELOAD) 	m_Preloading.Add(LoadType.NEWS);
-			if (m_SaveUserOptionsLocally) 				m_Preloading.Add(LoadType.USER_OPTIONS);
+			if (m_OptionsLoading == LoadStyle.PRELOAD && !m_Preloading.Contains(LoadType.OPTIONS)) 	m_Preloading.Add(LoadType.OPTIONS);
+			if (m_NewsLoading == LoadStyle.PRELOAD && !m_Preloading.Contains(LoadType.NEWS)) 	m_Preloading.Add(LoadType.NEWS);
+			if (m_SaveUserOptionsLocally && !m_Preloading.Contains(LoadType.USER_OPTIONS)) 				m_Preloading.Add(LoadType.USER_OPTIONS);
 			
 			if (m_OptionsLoading != LoadStyle.NONE) LoadOptions();
 			if (m_NewsLoading != LoadStyle.NONE) LoadNews();
@@ -562,6 +563,7 @@ public class EndGamesAPI : MonoBehaviour
 			// merge with existing user options
 			if (checkList.ContainsKey(userOpt.OptionID))
 			{
+				if (userOpt.Children == null) userOpt.Children = checkList[userOpt.OptionID].Children;
 				checkList[userOpt.OptionID] = userOpt;
 			}
 			else
@@ -621,7 +623,7 @@ public class EndGamesAPI : MonoBehaviour
 	private void OnHasOption(ref int optionID, ref bool unlocked)
 	{
 		unlocked = false;
-		if (!m_Options.ContainsKey(optionID)) return;
+		if (m_Options == null || !m_Options.ContainsKey(optionID)) return;
 		EndGamesAPIModels.Option opt = m_Options[optionID];
 		
 		if (!opt.AutoSet)
@@ -737,8 +739,8 @@ public class EndGamesAPI : MonoBehaviour
 				Debug.LogWarning("EndAPI:LoadOptionsError: " + err);
 				Messenger<string>.Broadcast(gameObject, "EndAPI:LoadOptionsError", ref err);
 			}
+			LoadFinished(LoadType.OPTIONS);
 		}
-		LoadFinished(LoadType.OPTIONS);
 	}
 	
 	private void OnGetOption(ref int optionID, ref EndGamesAPIModels.Option option)
@@ -777,7 +779,7 @@ public class EndGamesAPI : MonoBehaviour
 	{
 		// find base option
 		EndGamesAPIModels.Option opt = null;
-		m_Options.TryGetValue(optionID, out opt);
+		if (m_Options != null) m_Options.TryGetValue(optionID, out opt);
 		if (opt == null)	return;		// failure to find option
 		
 		Dictionary<int, EndGamesAPIModels.UserOption> checkList = null;
@@ -868,9 +870,8 @@ public class EndGamesAPI : MonoBehaviour
 				Messenger<string>.Broadcast(gameObject, "EndAPI:LoadNewsError", ref err);
 			}
 			
+			LoadFinished(LoadType.NEWS);
 		}
-		
-		LoadFinished(LoadType.NEWS);
 	}
 	
 	private void OnGetCurrentNews(ref int index, ref EndGamesAPIModels.NewsItem news)
@@ -980,8 +981,8 @@ public class EndGamesAPI : MonoBehaviour
 				Debug.LogWarning("EndAPI:LoadLeaderboardError: " + err);
 				Messenger<string>.Broadcast(gameObject, "EndAPI:LoadLeaderboardError", ref err);
 			}
+			LoadFinished(LoadType.LEADERBOARD);
 		}
-		LoadFinished(LoadType.LEADERBOARD);
 	}
 	
 	private void OnGetAllLeaderboards(ref int id, ref string[] users, ref List<EndGamesAPIModels.LeaderboardItem> items)
@@ -1080,9 +1081,9 @@ public class EndGamesAPI : MonoBehaviour
 	{
 		Debug.Log ("EndApiWebRequest: " + url.Split('?')[0]);
 		WWW www;
+		WWWForm form = GetPostForm(request.PostData);
 		if (request.PostData != null)
 		{
-			WWWForm form = GetPostForm(request.PostData);
 			www = new WWW(url, form.data, form.headers);
 		}
 		else
@@ -1109,9 +1110,11 @@ public class EndGamesAPI : MonoBehaviour
 			if (www.error == null && fail == false) {
 				break;
 			}
-			www = new WWW (url);
 			
 			tries++;
+			if (tries < m_WebTries) {
+				www = (request.PostData != null) ? new WWW(url, form.data, form.headers) : new WWW (url);
+			}
 		}
 		
 		if (www.error != null)

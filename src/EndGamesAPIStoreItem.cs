@@ -41,7 +41,7 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 
 	public string m_InsufficientIapFundsMessageBoxName = "MessageBox_InsufficientIapFunds";
 	public string m_InsufficientIapFundsMessage = "Insufficient funds!";
-	public string m_InsufficientIgcFundsMessageBoxName = "MessageBox_InsufficientIapFunds";
+	public string m_InsufficientIgcFundsMessageBoxName = "MessageBox_InsufficientIgcFunds";
 	public string m_InsufficientIgcFundsMessage = "Insufficient funds!";
 
 	public string m_IapFailureMessageBoxName = "MessageBox_IapBuyFailed";
@@ -517,8 +517,6 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 
 	//------------------------------------
 	protected virtual void OnIapBuyFailed(string Error) {
-		BasicEffect.PlayEffect(gameObject, m_BuyFailureEffect);
-
 		OnIapBuyAttemptDone();
 
 #if !UNITY_EDITOR
@@ -526,9 +524,12 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 		Debug.LogError("====== IAP FAILED: " + Error);
 
 		if (string.Empty != m_IapFailureMessageBoxName) {
+			// the message box plays the failure effect
 			DisplayIapFailureMessageBox();
+			return;
 		}
 #endif
+		BasicEffect.PlayEffect(gameObject, m_BuyFailureEffect);
 	}
 
 	//------------------------------------
@@ -630,7 +631,7 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 	protected virtual void OnUsed(EndGamesAPIModels.Option Option) {
 		Messenger.BroadcastToAllListeners("UpdateOptionStoreItems");
 		System.Collections.Generic.Dictionary<string,string> vars = new System.Collections.Generic.Dictionary<string, string>();
-		vars.Add("Type", Option.IapCost.ToString());
+		vars.Add("Type", Option.Type);
 		vars.Add("OptionID", m_OptionID.ToString());
 		vars.Add("Option", Option.Name);
 		//log a metric

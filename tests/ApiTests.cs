@@ -162,7 +162,8 @@ public class ApiTests : EngineTest
 			bool Complete = false;
 			Callback OnComplete = () =>
 			{
-				Complete = true;
+				SetOption(200, 0, UserOption.s_ProgressPurchased);
+				Complete = !HasOption(200);
 				Messenger<Dictionary<int, Option>>.BroadcastToAllListeners("EndAPI:GetAllOptions", ref Options);
 			};
 			GameObject Listener = new GameObject("Listener");
@@ -181,6 +182,7 @@ public class ApiTests : EngineTest
 		{
 			MakeApi(Server.Url);
 			Engine.Run(0.5f);
+			Assert.True(null == MakeApi(Server.Url));
 			Assert.Equal("Germ Bomb", GetOption(210).Name);
 			Assert.Null(GetOption(999));
 			string Type = "upgrade";
@@ -251,6 +253,11 @@ public class ApiTests : EngineTest
 			SetOption(136, 200, 0.75f);
 			Assert.True(Heard(First.gameObject, "EndAPI:UserOptionsSaved", () => Engine.Run(2.0f)));
 			Assert.Contains("EndApiWebRequest: " + Server.Url + "/account/saveoptions", Printed);
+			SetOption(137, 201, 0.5f);
+			Assert.True(Heard(First.gameObject, "EndAPI:UserOptionsSaved", () => Engine.Run(2.0f)));
+			SetOption(201, 0, UserOption.s_ProgressPurchased);
+			Assert.True(Heard(First.gameObject, "EndAPI:UserOptionsSaved", () => Engine.Run(2.0f)));
+			Assert.Equal(0.5f, GetUserOptions()[201].Children[137].Progress);
 			UnityEngine.Object.DestroyImmediate(First.gameObject);
 
 			EndGamesAPI Local = MakeApi("http://127.0.0.1:1", A => A.m_SaveUserOptionsLocally = true);
@@ -265,6 +272,64 @@ public class ApiTests : EngineTest
 			Engine.Run(0.5f);
 			Assert.Equal(1, GetOption(200).UserValues.Count);
 			Assert.Equal(0.75f, GetUserOptions()[200].Children[136].Progress);
+		}
+	}
+
+	[Fact]
+	public void ASaveThatFailsIsPostedAgainWithItsOptionsAndNoMoreThanItsTries()
+	{
+		// A server that knows the account, refuses the first Refused saves and records each save's method and body.
+		List<string> Saves = new List<string>();
+		int Refused = 1;
+		System.Net.HttpListener Listener = new System.Net.HttpListener();
+		System.Net.Sockets.TcpListener Probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		Probe.Start();
+		string Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)Probe.LocalEndpoint).Port;
+		Probe.Stop();
+		Listener.Prefixes.Add(Url + "/");
+		Listener.Start();
+		System.Threading.Tasks.Task.Run(() =>
+		{
+			while (Listener.IsListening)
+			{
+				System.Net.HttpListenerContext Context = Listener.GetContext();
+				string Path = Context.Request.Url.AbsolutePath;
+				string Answer = "/account" == Path ? "{\"success\":true,\"UserInfo\":{\"EndAccountID\":42}}" : null;
+				if ("/account/saveoptions" == Path)
+				{
+					Saves.Add(Context.Request.HttpMethod + " " + new StreamReader(Context.Request.InputStream).ReadToEnd());
+					Answer = Refused-- > 0 ? null : "{\"success\":true,\"UserOptions\":[{\"OptionID\":200,\"Count\":1}]}";
+				}
+				Context.Response.StatusCode = null == Answer ? 500 : 200;
+				byte[] Body = System.Text.Encoding.UTF8.GetBytes(Answer ?? string.Empty);
+				Context.Response.OutputStream.Write(Body, 0, Body.Length);
+				Context.Response.Close();
+			}
+		});
+		try
+		{
+			MakeApi(Url, A => { A.m_NewsLoading = EndGamesAPI.LoadStyle.NONE; A.m_CacheOptions = false; A.m_SaveUserOptionsRemotely = true; A.m_WebTries = 2; });
+			Engine.Run(0.5f);
+			long Account = 42;
+			Messenger<long>.BroadcastToAllListeners("EndAPI:SetAccountID", ref Account);
+			Engine.Run(0.5f);
+			SetOption(200, 0, UserOption.s_ProgressPurchased);
+			EndGamesAPIUtilities.SaveOptions();
+			Engine.Run(0.5f);
+			Assert.Equal(2, Saves.Count);
+			Assert.False(GetUserOptions()[200].Dirty);
+
+			Refused = 2;
+			SetOption(200, 0, UserOption.s_ProgressPurchased);
+			EndGamesAPIUtilities.SaveOptions();
+			Engine.Run(0.5f);
+			Assert.Equal(4, Saves.Count);
+			Assert.All(Saves, Save => Assert.StartsWith("POST UserOptions=", Save));
+			Assert.Contains("Error: 500 Internal Server Error", Printed);
+		}
+		finally
+		{
+			Listener.Stop();
 		}
 	}
 
@@ -316,9 +381,14 @@ public class ApiTests : EngineTest
 
 			string[] Users = { "player-1", "player-2" };
 			List<LeaderboardItem> Scores = null;
+			int Loaded = 0;
+			Messenger.AddListener(new GameObject("Listener"), "EndAPI:LoadLeaderboardComplete", () => ++Loaded);
+			Messenger<int, string[], List<LeaderboardItem>>.BroadcastToAllListeners("EndAPI:GetAllLeaderboards", ref Board, ref Users, ref Scores);
 			Messenger<int, string[], List<LeaderboardItem>>.BroadcastToAllListeners("EndAPI:GetAllLeaderboards", ref Board, ref Users, ref Scores);
 			Assert.Null(Scores);
+			Assert.Equal(0, Loaded);
 			Engine.Run(0.5f);
+			Assert.Equal(1, Loaded);
 			Messenger<int, string[], List<LeaderboardItem>>.BroadcastToAllListeners("EndAPI:GetAllLeaderboards", ref Board, ref Users, ref Scores);
 			Assert.Equal(500.0f, Scores.Single().score);
 			Assert.Equal("player-1", Scores.Single().fbID);

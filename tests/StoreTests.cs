@@ -13,7 +13,7 @@ public class StoreGameTests
 		using (Api Server = new Api())
 		using (Game TheGame = new Game())
 		{
-			string Output = TheGame.Run(MenuGameTests.ToStore + ";show;tap Item200Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;show;tap Item201Buy;wait 1;show;tap MessageBox_InsufficientIapFundsYes;"
+			string Output = TheGame.Run(MenuGameTests.ToStore + ";show;tap Item200Buy;wait 1;tap MessageBox_ConfirmIgcBuyYes;wait 1;show;tap Item201Buy;wait 1;show;tap MessageBox_InsufficientIgcFundsYes;"
 				+ "tap Item220Buy;wait 1;tap MessageBox_ConfirmIapBuyYes;wait 1;show", "--api", Server.Url);
 			string[] Shown = MenuGameTests.Shows(Output);
 			Assert.Contains("text Item200Title: Speedy Warriors\ntext Item200Description: Your warriors swim faster.\ntext Item200IgcCost: 500\ntext Item200IapCost: $0.00\ntext Item200NotOwned: Not owned\nbutton Item200Buy: enabled", Shown[0]);
@@ -23,7 +23,7 @@ public class StoreGameTests
 			Assert.Contains("text Item200Owned: Owned", Shown[1]);
 			Assert.DoesNotContain("Item200Buy", Shown[1]);
 			Assert.Contains("Flurry: BuyItem IgcCost=500, OptionID=200, Option=Speedy Warriors", Output);
-			Assert.Contains("text MessageBox_InsufficientIapFundsText: Insufficient funds!", Shown[2]);
+			Assert.Contains("text MessageBox_InsufficientIgcFundsText: Insufficient funds!", Shown[2]);
 			Assert.Contains("IABAndroid: purchase com.studio.microwarriors.option220", Output);
 			Assert.Contains("button MessageBox_IapBuyFailedYes: enabled", Shown[3]);
 			Assert.Contains("text Coins: 500 coins", Shown[3]);
@@ -42,7 +42,7 @@ public class StoreGameTests
 			Assert.Contains("text Item210Count: x2", Shown[0]);
 			Assert.Contains("text BombCount: x2", Shown[1]);
 			Assert.Contains("button UseBomb: enabled", Shown[1]);
-			Assert.Contains("Flurry: UseItem Type=0, OptionID=210, Option=Germ Bomb", Output);
+			Assert.Contains("Flurry: UseItem Type=Consumable, OptionID=210, Option=Germ Bomb", Output);
 			Assert.Contains("text BombCount: x1", Shown[2]);
 			int Before = Shown[1].Split("world Germ(Clone)").Length;
 			Assert.True(Before > 2);
@@ -63,7 +63,7 @@ public class StoreGameTests
 			Assert.Equal(12, Warriors(Shown[0]));
 			Assert.Contains("text ReinforcementsCount: x1", Shown[1]);
 			Assert.Equal(18, Warriors(Shown[1]));
-			Assert.Single(Output.Split("Flurry: UseItem Type=0, OptionID=211, Option=Reinforcements").Skip(1));
+			Assert.Single(Output.Split("Flurry: UseItem Type=Consumable, OptionID=211, Option=Reinforcements").Skip(1));
 			Assert.Contains("text ReinforcementsCount: x1", Shown[2]);
 			Assert.Equal(18, Warriors(Shown[2]));
 		}
@@ -148,7 +148,7 @@ public class StoreTests : EngineTest
 		Engine.Frame();
 		Assert.Equal("x1", Bomb.m_CountSpriteText.Text);
 		Assert.Equal(1, Count("Sparkle", true));
-		Assert.Contains("Flurry: UseItem Type=0, OptionID=210, Option=Germ Bomb", Printed);
+		Assert.Contains("Flurry: UseItem Type=Consumable, OptionID=210, Option=Germ Bomb", Printed);
 		Assert.Contains("EndAPI: Saving User Options", Printed);
 		Allowed = false;
 		Bomb.OnUseButton();
