@@ -33,6 +33,7 @@ public class BasicEffect : EndGamesSwarmItemBase
 	private Animation m_AnimationComponent;
 	private BasicEffect m_ChainEffectInstance;
 	private float m_TimeSincePlay;
+	private bool m_HasPlayed;
 	private string m_AnimationDefault = "idle";
 
 	//
@@ -185,6 +186,7 @@ public class BasicEffect : EndGamesSwarmItemBase
 	public bool Play( GameObject SourceGameObject )
 	{
 		bool PlayReturnValue;
+		m_HasPlayed = true;
 		
 		if( Network.isServer )
 		{
@@ -206,6 +208,12 @@ public class BasicEffect : EndGamesSwarmItemBase
 				if( GetIsPlaying() )
 				{
 					Stop();
+				}
+
+				// Another source has its own animation component
+				if( SourceGameObject != m_SourceGameObject )
+				{
+					m_AnimationComponent = null;
 				}
 
 				m_SourceGameObject = SourceGameObject;
@@ -277,7 +285,8 @@ public class BasicEffect : EndGamesSwarmItemBase
 		UpdateAnimation();
 		UpdateRegardingGameObjects();
 
-		if( !Utilities.AreFloatsEqual( 0.0f, m_TimeSincePlay ) )
+		// An effect that was only set up waits for its owner to play it
+		if( m_HasPlayed && !Utilities.AreFloatsEqual( 0.0f, m_TimeSincePlay ) )
 		{
 			DestroyIfDone();
 		}
@@ -348,6 +357,7 @@ public class BasicEffect : EndGamesSwarmItemBase
 		m_SourceGameObjectExists = false;
 		m_ChainEffectInstance = null;
 		m_TimeSincePlay = 0.0f;
+		m_HasPlayed = false;
 	}
 	
 	public override void OnSwarmItemPostActivated()

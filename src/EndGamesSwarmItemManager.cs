@@ -420,11 +420,14 @@ public class EndGamesSwarmItemManager : SwarmItemManager
 				}
 			}
 			
-			// Initialize
+			// Initialize (asynchronously, InitializeInactiveItems marks the end)
 			Initialize();
 			
-			m_IsInitializing = false;
-			m_IsInitialized = true;
+			if (!m_InitializeAsynchronously)
+			{
+				m_IsInitializing = false;
+				m_IsInitialized = true;
+			}
 			
 			Debug.Log("EndGamesSwarmItemManager is set up!");
 		}
@@ -492,6 +495,8 @@ public class EndGamesSwarmItemManager : SwarmItemManager
         }
 		
         Debug.Log("EndGamesSwarmItemManager is done initializing inactive items!");
+		m_IsInitializing = false;
+		m_IsInitialized = true;
 		LoadScene();
 	}
 	
@@ -563,8 +568,8 @@ public class EndGamesSwarmItemManager : SwarmItemManager
 				PopulationGroup PrefabPopulationGroup = PrefabEndGamesSwarmItem.GetPopulationGroup();
 				if (null != PrefabPopulationGroup)
 				{
-					// Calculate using PopulationGroup
-					MaxInstantiateCount = GetPopulationGroupMaxInstantiateCount(PrefabPopulationGroup);
+					// Calculate using PopulationGroup, within the Prefab's own limit
+					MaxInstantiateCount = Mathf.Min(GetPopulationGroupMaxInstantiateCount(PrefabPopulationGroup), GetMaxInstantiateCount(SwarmItemPrefabIndex));
 				}
 				else
 				{

@@ -110,6 +110,7 @@ public class HitPoints : EndGamesSwarmItemBase
 			{
 				Messenger<int>.AddListener(gameObject, "GetHitPoints", OnGetHitPoints);
 				Messenger<int>.AddListener(gameObject, "SetHitPoints", OnSetHitPoints);
+				Messenger<int>.AddListener(gameObject, "AlterHitPoints", OnAlterHitPoints);
 				Messenger<float>.AddListener(gameObject, "MakeInvincible", OnMakeInvincible);
 				Messenger.AddListener(gameObject, "MakeVincible", OnMakeVincible);
 			}
@@ -117,6 +118,7 @@ public class HitPoints : EndGamesSwarmItemBase
 			{
 				Messenger<int>.RemoveListener(gameObject, "GetHitPoints", OnGetHitPoints);
 				Messenger<int>.RemoveListener(gameObject, "SetHitPoints", OnSetHitPoints);
+				Messenger<int>.RemoveListener(gameObject, "AlterHitPoints", OnAlterHitPoints);
 				Messenger<float>.RemoveListener(gameObject, "MakeInvincible", OnMakeInvincible);
 				Messenger.RemoveListener(gameObject, "MakeVincible", OnMakeVincible);
 			}

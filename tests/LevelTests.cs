@@ -369,6 +369,9 @@ public class LevelTests : EngineTest
 		GameObject Again = Sides.Spawn(Sides.m_Germ, 0, 0);
 		Assert.Same(Germ, Again);
 		Assert.Equal(3, HitPointsOf(Again));
+		int Delta = -1;
+		Messenger<int>.Broadcast(Again, "AlterHitPoints", ref Delta);
+		Assert.Equal(2, HitPointsOf(Again));
 		Messenger<float>.Broadcast(Again, "MakeInvincible", ref Shield);
 		Engine.Run(1.1f);
 		Points.Deathblow();

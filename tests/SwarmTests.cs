@@ -71,7 +71,7 @@ public class SwarmTests : EngineTest
 		Engine.Run(0.2f);
 		Assert.Equal(2, Count("Blob", false));
 		Assert.Equal(1, Count("Drop", false));
-		Assert.Equal(5, EndGamesSwarmItemManager.GetMaxInstantiateCount(Blob, out Handled));
+		Assert.Equal(4, EndGamesSwarmItemManager.GetMaxInstantiateCount(Blob, out Handled));
 		Assert.Equal(2, EndGamesSwarmItemManager.GetMaxInstantiateCount(Lone, out Handled));
 
 		GameObject First = EndGamesSwarmItemManager.InstantiateGameObject(Blob, out Handled, new Vector3(1, 0, 0));
@@ -134,10 +134,12 @@ public class SwarmTests : EngineTest
 		Assert.Contains("Error: SwarmItemManager: PopulationGroup Prefab Stray is not manged by this EndGamesSwarmItemManager!", Printed);
 		Assert.Contains("Error: SwarmItemManager: Pruning is not supported by EndGamesSwarmItemManager!", Printed);
 		Assert.Equal(4.0f / 12.0f, Bar.Value);
+		Assert.True(EndGamesSwarmItemManager.GetInstance().GetIsInitializing());
 		Engine.Frame();
 		Assert.Equal(1.0f, Bar.Value);
 		Assert.DoesNotContain("SecondSceneObject", Engine.Objects.Select(O => O.name));
 		Engine.Frame();
+		Assert.False(EndGamesSwarmItemManager.GetInstance().GetIsInitializing());
 		Assert.Contains("SecondSceneObject", Engine.Objects.Select(O => O.name));
 	}
 
@@ -243,7 +245,12 @@ public class SwarmTests : EngineTest
 		Assert.Null(BasicEffect.PlayEffect(new GameObject("Unseen"), Flash));
 		Assert.Contains("Error: Failed to set up BasicEffect Flash", Printed);
 		Eye.GetComponent<Camera>().cullingMask = -1;
-		Assert.NotNull(BasicEffect.SetUpEffect(new GameObject("Seen"), Flash));
+		GameObject Seen = new GameObject("Seen");
+		BasicEffect Later = BasicEffect.SetUpEffect(Seen, Flash);
+		Engine.Run(0.5f);
+		Assert.True(Later.gameObject.active);
+		Assert.True(Later.Play(Seen));
+		Assert.True(Later.GetComponent<AudioEmitter>().GetIsPlaying());
 	}
 
 	[Fact]
