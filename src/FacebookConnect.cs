@@ -165,6 +165,7 @@ public class FacebookConnect : MonoBehaviour
 		if( null != m_ConnectCallbackScriptWithMethodToInvoke && null != m_ConnectCallbackMethodToInvoke && string.Empty != m_ConnectCallbackMethodToInvoke )
 		{
 			m_ConnectCallbackScriptWithMethodToInvoke.Invoke( m_ConnectCallbackMethodToInvoke, 0.0f );
+			m_ConnectCallbackScriptWithMethodToInvoke = null;
 		}
 		else
 		{

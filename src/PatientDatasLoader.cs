@@ -31,7 +31,13 @@ public class PatientDatasLoader : MonoBehaviour
 	
 	private void AddInitialPatientData(int Index, InitialPatientData NewInitialPatientData)
 	{
-		PatientData NewPatientData = new PatientData(NewInitialPatientData.m_Name, System.DateTime.Parse(NewInitialPatientData.m_DateOfBirth), NewInitialPatientData.m_Gender, string.Empty, -1L);
+		// The birth date is written month first, whatever the device's locale
+		System.DateTime DateOfBirth;
+		if (!System.DateTime.TryParse(NewInitialPatientData.m_DateOfBirth, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateOfBirth))
+		{
+			DateOfBirth = GameConstants.s_UnknownDate;
+		}
+		PatientData NewPatientData = new PatientData(NewInitialPatientData.m_Name, DateOfBirth, NewInitialPatientData.m_Gender, string.Empty, -1L);
 		Messenger<int, PatientData>.Broadcast(PatientDatas.GetPatientDatasGameObject(), "SetPatientData", ref	Index, ref NewPatientData);
 	}
 }

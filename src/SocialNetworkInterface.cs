@@ -207,7 +207,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
     
     public static void Facebook_PostAction(string action, Dictionary<string, string> values)
     {
-		FacebookInterface.graphRequest("me/" + action, "POST", new Hashtable(values));
+		FacebookGraphRequest("me/" + action, "POST", new Hashtable(values), null, null);
     }
     
     public static void Facebook_PostToWall(int id, string[] values)
@@ -219,7 +219,10 @@ public partial class SocialNetworkInterface : MonoBehaviour
         
         WallPost post = (WallPost)s_WallPosts[id];
         
+		// A post that was canceled or failed still has its handlers on
+		SocialNetworkingManager.facebookDialogCompletedWithUrl -= OnFacebookPostSuccess;
 		SocialNetworkingManager.facebookDialogCompletedWithUrl += OnFacebookPostSuccess;
+		FacebookAndroidManager.dialogDidSucceedEvent -= OnFacebookPostSuccess;
 		FacebookAndroidManager.dialogDidSucceedEvent += OnFacebookPostSuccess;
 
         FacebookInterface.showPostMessageDialogWithOptions(post.Link,
@@ -584,7 +587,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
     
     private static string ParseStringForUnicodeTags(string text)
     {
-        int ci0 = text.IndexOf('&');
+        int ci0 = text.IndexOf("&#", StringComparison.Ordinal);
         
         if(ci0 < 0 || (ci0 >= text.Length - 1) || text[ci0 + 1] != '#')
         {

@@ -356,7 +356,7 @@ public class UIFacebookFriendsDisplayList : MonoBehaviour
 		newPatientData.m_Name			= (String.IsNullOrEmpty(m_SelectedFacebookFriendData.Name)) ? ("Unknown") : (m_SelectedFacebookFriendData.Name);
 		
 		if((String.IsNullOrEmpty(FriendBirthday)) ||
-			(DateTime.TryParse(FriendBirthday, out newPatientData.m_DateOfBirth) == false))
+			(DateTime.TryParse(FriendBirthday, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out newPatientData.m_DateOfBirth) == false))
 		{
 			newPatientData.m_DateOfBirth	= GameConstants.s_UnknownDate;
 		}

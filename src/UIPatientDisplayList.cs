@@ -27,6 +27,7 @@ public class UIPatientDisplayList : MonoBehaviour
     public Texture2D           m_LoadingTexture        = null;
 
     private UIScrollList       m_ScrollList = null;
+    private PatientData[]      m_PhotoPatientDatas = new PatientData[4];   // whose photo each row shows or awaits
 
     ////////////////////////////////////////////////////////////////////////
     // Functions
@@ -95,8 +96,8 @@ public class UIPatientDisplayList : MonoBehaviour
         Messenger<PatientData[]>.Broadcast( PatientDatas.GetPatientDatasGameObject(), "GetPatientDatas", ref PatientDatasArray );
 
         // The array is copied into a new list, so changes to the list do not affect the array that
-        // was returned.
-        RetrievedPatientDatas = new List<PatientData>( PatientDatasArray );
+        // was returned; no answer leaves no list.
+        RetrievedPatientDatas = ( null != PatientDatasArray ) ? new List<PatientData>( PatientDatasArray ) : null;
     }
     
     private UIPatientDisplay AddPatientDisplay()
@@ -160,9 +161,9 @@ public class UIPatientDisplayList : MonoBehaviour
                 // On failure the loading texture stays on the photo.
                 Utilities.LogError( gameObject, PhotoURL.error );
             }
-            else
+            else if ( TargetPatientData == m_PhotoPatientDatas[ PatientIndex ] )
             {
-                // Let's load and apply this texture.
+                // Let's load and apply this texture, unless the row has shown another patient since.
                 ApplyPatientPhotoTexture( PatientIndex, PhotoURL.texture );
             }
             
@@ -173,7 +174,8 @@ public class UIPatientDisplayList : MonoBehaviour
     
     private void PopulatePatientPhoto( int PatientIndex, PatientData TargetPatientData )
     {
-        if ( !string.IsNullOrEmpty( TargetPatientData.m_PhotoURL ) )
+        m_PhotoPatientDatas[ PatientIndex ] = TargetPatientData;
+        if ( null != TargetPatientData && !string.IsNullOrEmpty( TargetPatientData.m_PhotoURL ) )
         {
             // Set our loading texture, load the texture over the net, then swap to it.
             ApplyPatientPhotoTexture( PatientIndex, m_LoadingTexture );
@@ -184,7 +186,8 @@ public class UIPatientDisplayList : MonoBehaviour
         }
         else
         {
-            // An empty or null URL means there is nothing to download, so the stock photo is used.
+            // No patient, or an empty or null URL, means there is nothing to download, so the stock
+            // photo is used.
             ApplyPatientPhotoTexture( PatientIndex, m_StockPhotoTexture );
         }
     }

@@ -115,7 +115,10 @@ public class UIScrollListButton : MonoBehaviour
 
     private void ScrollListToItemIndex( int ItemIndex )
     {
-        m_ScrollList.ScrollToItem( ItemIndex, m_ScrollTime );
+        if ( null != m_ScrollList )
+        {
+            m_ScrollList.ScrollToItem( ItemIndex, m_ScrollTime );
+        }
     }
     
     private void AttemptToScroll()

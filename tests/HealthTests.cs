@@ -220,6 +220,8 @@ public class HealthTests : EngineTest
 			Assert.Same(Hud, Panels.CurrentPanel);
 			Assert.Contains("OpenURL: http://www.sponsor.example/", Printed);
 			FacebookAndroid.logout();
+			// The program's SocialNetworkInterface, left out here, hears the post's answer and frees its graph request queue.
+			typeof(SocialNetworkInterface).GetField("m_FacebookGraphRequestInProgress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		}
 	}
 }

@@ -97,11 +97,16 @@ public class PatientTests : EngineTest
 	[Fact]
 	public void FourPatientsAreKeptAndANewSetStartsFromTheInitialData()
 	{
-		Make<PatientDatasLoader>("Loader", L => L.m_InitialPatientDatas = Enumerable.Range(1, 4).Select(Number => new PatientDatasLoader.InitialPatientData { m_Name = "Patient " + Number, m_DateOfBirth = "0" + Number + "/02/1990", m_Gender = "female" }).ToArray());
+		// A device whose locale puts the day first, and a fourth patient left at the default.
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+		Make<PatientDatasLoader>("Loader", L => L.m_InitialPatientDatas = Enumerable.Range(1, 3).Select(Number => new PatientDatasLoader.InitialPatientData { m_Name = "Patient " + Number, m_DateOfBirth = "0" + Number + "/02/1990", m_Gender = "female" }).Append(new PatientDatasLoader.InitialPatientData()).ToArray());
 		Engine.Frame();
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
 		Assert.True(Ask(PatientDatas.GetPatientDatasGameObject(), "PatientDatasGetIsNew", false));
 		Assert.Equal("Patient 3", GetPatient(2).m_Name);
 		Assert.Equal(new DateTime(1990, 3, 2), GetPatient(2).m_DateOfBirth);
+		Assert.Equal("Patient McPatient", GetPatient(3).m_Name);
+		Assert.Equal(GameConstants.s_UnknownDate, GetPatient(3).m_DateOfBirth);
 		SetPatient(1, new PatientData("Gus", new DateTime(1975, 7, 4), "male", "http://pictures.example/gus.png", 1002L));
 		SetPatient(4, new PatientData("Nobody", DateTime.Now, "male", string.Empty, 1L));
 		Assert.Null(GetPatient(4));
