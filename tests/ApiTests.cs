@@ -282,10 +282,7 @@ public class ApiTests : EngineTest
 		List<string> Saves = new List<string>();
 		int Refused = 1;
 		System.Net.HttpListener Listener = new System.Net.HttpListener();
-		System.Net.Sockets.TcpListener Probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		Probe.Start();
-		string Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)Probe.LocalEndpoint).Port;
-		Probe.Stop();
+		string Url = Api.FreeUrl();
 		Listener.Prefixes.Add(Url + "/");
 		Listener.Start();
 		System.Threading.Tasks.Task.Run(() =>

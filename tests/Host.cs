@@ -45,10 +45,7 @@ public sealed class Api : IDisposable
 
 	public Api(string Secret = ApiServer.s_DefaultSecret)
 	{
-		TcpListener Probe = new TcpListener(IPAddress.Loopback, 0);
-		Probe.Start();
-		Url = "http://127.0.0.1:" + ((IPEndPoint)Probe.LocalEndpoint).Port;
-		Probe.Stop();
+		Url = FreeUrl();
 		m_App = ApiServer.Create(Url, ApiServer.s_DefaultKey, Secret, Path.Combine(AppContext.BaseDirectory, "Data"));
 		m_App.StartAsync().Wait();
 	}
@@ -56,6 +53,16 @@ public sealed class Api : IDisposable
 	public void Dispose()
 	{
 		m_App.StopAsync().Wait();
+	}
+
+	/// An address on a free loopback port.
+	public static string FreeUrl()
+	{
+		TcpListener Probe = new TcpListener(IPAddress.Loopback, 0);
+		Probe.Start();
+		string Url = "http://127.0.0.1:" + ((IPEndPoint)Probe.LocalEndpoint).Port;
+		Probe.Stop();
+		return Url;
 	}
 }
 
