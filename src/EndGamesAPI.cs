@@ -333,7 +333,7 @@ public class EndGamesAPI : MonoBehaviour
 			parameters.Add("GetOptions", getOptions);
 			
 			// init the request
-			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("account".ToString(), parameters);
+			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("account", parameters);
 			yield return StartCoroutine(ApiGet(apiReq));
 			
 			try {
@@ -437,7 +437,7 @@ public class EndGamesAPI : MonoBehaviour
 		// build request
 		Hashtable parameters = new Hashtable();
 		parameters.Add("ID", m_UserInfo.EndAccountID.ToString());
-		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("account/options").ToString(), parameters);
+		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("account/options", parameters);
 		yield return StartCoroutine(ApiGet(apiReq));
 				
 		try {
@@ -519,7 +519,7 @@ public class EndGamesAPI : MonoBehaviour
 		postData.Add("UserOptions", JsonFx.Json.JsonWriter.Serialize(dirtyOptions));
 		
 		//create request from end point
-		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("account/saveoptions").ToString(), parameters, postData);
+		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("account/saveoptions", parameters, postData);
 		yield return StartCoroutine(ApiPost(apiReq));
 		
 		try {
@@ -679,7 +679,7 @@ public class EndGamesAPI : MonoBehaviour
 		{
 			m_IsLoading.Add(LoadType.OPTIONS);
 			
-			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("options").ToString(), null, null, m_CacheOptions);
+			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("options", null, null, m_CacheOptions);
 			yield return StartCoroutine(ApiGet(apiReq));
 			try {
 				if (apiReq.Response.Contains ("Response empty"))
@@ -792,16 +792,16 @@ public class EndGamesAPI : MonoBehaviour
 			checkList = m_UserOptions;
 		}
 		
-		EndGamesAPIModels.UserOption opt2 = null;
-		checkList.TryGetValue(optionID, out opt2);
+		EndGamesAPIModels.UserOption userOpt = null;
+		checkList.TryGetValue(optionID, out userOpt);
 		
 		// handle consumables
 		if (progress == EndGamesAPIModels.UserOption.s_ProgressUsed)
 		{
-			if (opt2 != null) 
+			if (userOpt != null) 
 			{
-				opt2.Count = Math.Max (opt2.Count - 1, 0);
-				opt2.Dirty = true;
+				userOpt.Count = Math.Max (userOpt.Count - 1, 0);
+				userOpt.Dirty = true;
 			}
 			return;
 		}
@@ -817,23 +817,23 @@ public class EndGamesAPI : MonoBehaviour
 		}
 		
 		// add user option if not existing
-		if (opt2 == null)
+		if (userOpt == null)
 		{
-			opt2 = new EndGamesAPIModels.UserOption(optionID);
-			checkList.Add(optionID, opt2);
+			userOpt = new EndGamesAPIModels.UserOption(optionID);
+			checkList.Add(optionID, userOpt);
 		}
 		
 		// set stuff
-		opt2.Progress = (float)Math.Min(progress, opt.AchievementAmount);
-		opt2.Unlocked = (opt2.Progress == EndGamesAPIModels.UserOption.s_ProgressCompleted);
-		opt2.ParentOptionID = parentOptionID;
+		userOpt.Progress = Math.Min(progress, opt.AchievementAmount);
+		userOpt.Unlocked = (userOpt.Progress == EndGamesAPIModels.UserOption.s_ProgressCompleted);
+		userOpt.ParentOptionID = parentOptionID;
 		
 		// if completed give user count inc (this is how completed items can be repeated. ie complete level 1 and "repeat" it, level progress would not change)
-		if (opt2.Unlocked) {
-			if (opt.IsRepeatable || opt2.Count == 0) opt2.Count += 1;
+		if (userOpt.Unlocked) {
+			if (opt.IsRepeatable || userOpt.Count == 0) userOpt.Count += 1;
 		}
 		
-		opt2.Dirty = true;
+		userOpt.Dirty = true;
 	}
 	#endregion
 
@@ -850,7 +850,7 @@ public class EndGamesAPI : MonoBehaviour
 			m_IsLoading.Add(LoadType.NEWS);
 			
 			// attempt to get news from API
-			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("news").ToString(), null, null, m_CacheNews);
+			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("news", null, null, m_CacheNews);
 			yield return StartCoroutine(ApiGet(apiReq));
 			
 			try {
@@ -899,7 +899,7 @@ public class EndGamesAPI : MonoBehaviour
 	
 	private void OnGetPreviousNews(ref int index, ref EndGamesAPIModels.NewsItem news)
 	{
-		if (m_News != null && m_News != null && m_News.Count > 0)
+		if (m_News != null && m_News.Count > 0)
 		{
 			index = index-1;
 			if (index < 0)
@@ -930,7 +930,7 @@ public class EndGamesAPI : MonoBehaviour
 		parameters.Add("score", score);
 		parameters.Add("fbTok", facebookToken);
 		parameters.Add("data", data);
-		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("Leaderboard/ReportScoreFB").ToString(), parameters, null, false);
+		EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("Leaderboard/ReportScoreFB", parameters, null, false);
 		yield return StartCoroutine(ApiGet(apiReq));
 	}
 	#endregion	
@@ -951,7 +951,7 @@ public class EndGamesAPI : MonoBehaviour
 			Hashtable parameters = new Hashtable();
 			parameters.Add("lID", id);
 			parameters.Add("users", new List<string>(users));
-			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest(("Leaderboard/GetScoresFB").ToString(), null, parameters, false);
+			EndGamesAPIModels.EndApiRequest apiReq = new EndGamesAPIModels.EndApiRequest("Leaderboard/GetScoresFB", null, parameters, false);
 			yield return StartCoroutine(ApiGet(apiReq));
 			
 			try {
@@ -961,8 +961,8 @@ public class EndGamesAPI : MonoBehaviour
 				responseList.LeaderboardItems = new List<EndGamesAPIModels.LeaderboardItem>();
 				
 				Hashtable response = (Hashtable)MiniJSON.jsonDecode(apiReq.Response);
-				ArrayList temp1 = (ArrayList)response["LeaderboardItems"];
-				foreach(Hashtable content in temp1)
+				ArrayList items = (ArrayList)response["LeaderboardItems"];
+				foreach(Hashtable content in items)
 				{
 					EndGamesAPIModels.LeaderboardItem theItem = new EndGamesAPIModels.LeaderboardItem();
 					theItem.data = (string)content["data"];
@@ -1133,7 +1133,7 @@ public class EndGamesAPI : MonoBehaviour
 	// adds the auth key to query string
 	private string AddAuthParam (string queryString)
 	{
-		return queryString += "&auth=" + m_ApiKey + ":" + GetAuthKey(m_ApiKey + queryString.ToLower(), m_SecretKey); 
+		return queryString + "&auth=" + m_ApiKey + ":" + GetAuthKey(m_ApiKey + queryString.ToLower(), m_SecretKey); 
 	}
 	
 	public static string GetAuthKey (string message, string key)

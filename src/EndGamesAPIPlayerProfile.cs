@@ -68,7 +68,7 @@ public class EndGamesAPIPlayerProfile : MonoBehaviour
         if (Version >= 1) {
             ////// version 1 values
             try {
-                m_ReadNewsIDs = (List<int>)Utilities.DeserializeList<int>(
+                m_ReadNewsIDs = Utilities.DeserializeList<int>(
                     (string)Info.GetValue(s_ReadNewsIDsTag, typeof(string)));
 Debug.Log("==== read news: " + m_ReadNewsIDs.Count);
             } catch (Exception) {

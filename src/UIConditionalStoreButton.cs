@@ -13,9 +13,9 @@ public class UIConditionalStoreButton : MonoBehaviour
    /// </summary>
    public void Awake()
    {
-      foreach(RuntimePlatform RP in m_DisabledOnPlatforms)
+      foreach(RuntimePlatform platform in m_DisabledOnPlatforms)
       {
-        if(Application.platform == RP)
+        if(Application.platform == platform)
         {
            m_ShouldDisable = true;
            break;
@@ -35,9 +35,9 @@ public class UIConditionalStoreButton : MonoBehaviour
       }
 
       SpriteText[] spriteTexts = gameObject.GetComponentsInChildren<SpriteText>();
-      foreach(SpriteText texts in spriteTexts)
+      foreach(SpriteText spriteText in spriteTexts)
       {
-        texts.Hide(m_ShouldDisable);
+        spriteText.Hide(m_ShouldDisable);
       }
    }
 }
