@@ -26,8 +26,8 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 	public EndGamesAPIUtilities.InvalidButtonBehavior m_BuyButtonCantBuyAnotherBehavior = EndGamesAPIUtilities.InvalidButtonBehavior.Hide;
 	public EndGamesAPIUtilities.InvalidButtonBehavior m_UseButtonCantUseBehavior = EndGamesAPIUtilities.InvalidButtonBehavior.Hide;
 	public GameObject m_CantBuyMask = null;
-	public int m_EnabledControlAlpha = 255;
-	public int m_DisabledControlAlpha = 255;
+	public int m_EnabledControlAlpha = Constants.s_MaxRGBA;
+	public int m_DisabledControlAlpha = Constants.s_MaxRGBA;
 
 	public UIPanel m_PurchasingIapPanel = null;
 
@@ -62,8 +62,8 @@ public class EndGamesAPIStoreItem : EndGamesAPIUsuableItem
 			m_UseButton.methodToInvoke = "OnUseButton";
 		}
 
-		m_EnabledControlAlpha = Mathf.Clamp(m_EnabledControlAlpha, 0, 255);
-		m_DisabledControlAlpha = Mathf.Clamp(m_DisabledControlAlpha, 0, 255);
+		m_EnabledControlAlpha = Mathf.Clamp(m_EnabledControlAlpha, Constants.s_MinRGBA, Constants.s_MaxRGBA);
+		m_DisabledControlAlpha = Mathf.Clamp(m_DisabledControlAlpha, Constants.s_MinRGBA, Constants.s_MaxRGBA);
 	}
 
 	//------------------------------------

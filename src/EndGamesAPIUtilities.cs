@@ -15,7 +15,7 @@ public static class EndGamesAPIUtilities
 	{
 		if( null != Control )
 		{
-			Alpha = Mathf.Clamp( Alpha, 0, 255 );
+			Alpha = Mathf.Clamp( Alpha, Constants.s_MinRGBA, Constants.s_MaxRGBA );
 			
 			SpriteRoot[] spriteRoots = Control.GetComponentsInChildren<SpriteRoot>();
 			foreach( SpriteRoot spriteRoot in spriteRoots )
@@ -57,7 +57,7 @@ public static class EndGamesAPIUtilities
 				spriteText.Hide( DoHide );
 			}
 			
-			SetControlAlpha( Control, DoHide ? 0 : 255 );
+			SetControlAlpha( Control, DoHide ? Constants.s_MinRGBA : Constants.s_MaxRGBA );
 		}
 	}
 	
