@@ -42,13 +42,13 @@ public class Attacker : EndGamesSwarmItemBase
 
 		// Clamped to a small positive value so that a zero or negative inspector setting still
 		// gives the timer a usable period.
-		m_TargetVictimFrequency   = Mathf.Max( m_TargetVictimFrequency, 0.0001f );
+		m_TargetVictimFrequency   = Mathf.Max( m_TargetVictimFrequency, Constants.s_SmallDelta );
 		m_TargetVictimTimer       = new Timer( m_TargetVictimFrequency, false );
-		// Starting with a random remaining time between 0.0001 and the full period spreads out the
-		// first targeting attempts of attackers created together.
+		// Starting with a random remaining time between Constants.s_SmallDelta and the full period
+		// spreads out the first targeting attempts of attackers created together.
 		ResetTargetVictimTimerToRandomRemaining();
 		
-		m_SeekVictimFrequency     = Mathf.Max( m_SeekVictimFrequency, 0.0001f );
+		m_SeekVictimFrequency     = Mathf.Max( m_SeekVictimFrequency, Constants.s_SmallDelta );
 		m_SeekVictimTimer         = new Timer( m_SeekVictimFrequency, false );
 		ResetSeekVictimTimer();
 
@@ -58,7 +58,7 @@ public class Attacker : EndGamesSwarmItemBase
 			{
 				// Builds one mask bit per victim layer, used for the overlap search and the
 				// collision check; for example, a prefab on layer 8 adds 1 << 8 = 256.
-				m_VictimLayerMask |= ( 1 << ( attackInfo.m_VictimPrefab.gameObject.layer & 31 ) );
+				m_VictimLayerMask |= ( 1 << attackInfo.m_VictimPrefab.gameObject.layer );
 			}
 		}
 	}
@@ -215,7 +215,7 @@ public class Attacker : EndGamesSwarmItemBase
 	
 	private void ResetTargetVictimTimerToRandomRemaining()
 	{
-		m_TargetVictimTimer.SetRemaining( UnityEngine.Random.Range( 0.0001f, m_TargetVictimFrequency ) );
+		m_TargetVictimTimer.SetRemaining( UnityEngine.Random.Range( Constants.s_SmallDelta, m_TargetVictimFrequency ) );
 	}
 	
 	private void ResetTargetVictimTimer()
@@ -283,10 +283,10 @@ public class Attacker : EndGamesSwarmItemBase
 			Collider[] overlapColliders = Physics.OverlapSphere( m_Transform.position, m_TargetingVisionRadius, m_VictimLayerMask );
 			if( overlapColliders.Length > 0 )
 			{
-				// Makes up to 32 random picks with repetition, because the overlap may include
-				// colliders on victim layers that fail the prefab match. If every pick misses, the
-				// next timer elapse tries again.
-				for( int i = 0; i < 32; ++i )
+				// Makes up to Constants.s_SafetyLoopCount random picks with repetition, because the
+				// overlap may include colliders on victim layers that fail the prefab match. If every
+				// pick misses, the next timer elapse tries again.
+				for( int i = 0; i < Constants.s_SafetyLoopCount; ++i )
 				{
 					int colliderIndex = UnityEngine.Random.Range( 0, overlapColliders.Length );
 					Collider collider = overlapColliders[colliderIndex];

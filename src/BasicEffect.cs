@@ -138,7 +138,7 @@ public class BasicEffect : EndGamesSwarmItemBase
 					if( Utilities.IsGameObjectInLayers( Effect.gameObject, Camera.cullingMask ) )
 					{
 						if( Camera.orthographic ||
-							DirectionToMainCamera.sqrMagnitude <= 100000.0f )
+							DirectionToMainCamera.sqrMagnitude <= Constants.s_CullDistance )
 						{
 							ShouldDestroyForCullingLayers = false;
 							break;

@@ -130,16 +130,16 @@ public class DirectableNavMeshAgent : EndGamesSwarmItemBase
 				Gizmos.color = Color.magenta;
 	        	Gizmos.DrawLine (m_NavMeshAgent.destination,m_Destinations[0]);
 				
-				Vector3 square = Vector3.zero;
+				Vector3 previousDestination = Vector3.zero;
 		
 				foreach (Vector3 destination in m_Destinations)
 				{	
 			        Gizmos.DrawWireSphere(destination, m_NavMeshAgent.stoppingDistance);
-					if (square != Vector3.zero)
+					if (previousDestination != Vector3.zero)
 					{
-			        	Gizmos.DrawLine (square,destination);
+			        	Gizmos.DrawLine (previousDestination,destination);
 					}
-					square = destination;
+					previousDestination = destination;
 				}
 			}
 		}
@@ -337,8 +337,7 @@ public class DirectableNavMeshAgent : EndGamesSwarmItemBase
 
 	private bool GetIsMoving()
 	{
-		bool appliedMeshAgentPath = true;
-		return m_NavMeshAgent.pathPending || (appliedMeshAgentPath == m_NavMeshAgent.hasPath);
+		return m_NavMeshAgent.pathPending || m_NavMeshAgent.hasPath;
 	}
 	
 	private void SetNavMeshAgentsInLayersDestination (LayerMask LayerMaskFilter, Vector3 Destination)

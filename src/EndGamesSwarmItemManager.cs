@@ -474,7 +474,7 @@ public class EndGamesSwarmItemManager : SwarmItemManager
                 CurrentStep++;
                 if (null != m_ProgressBar)
                 {
-                	m_ProgressBar.Value = ((float)(CurrentStep) / (float)(NumSteps));
+                	m_ProgressBar.Value = (float)CurrentStep / NumSteps;
                 }
             }
 			
@@ -486,7 +486,7 @@ public class EndGamesSwarmItemManager : SwarmItemManager
                 CurrentStep++;
                 if (null != m_ProgressBar)
                 {
-					m_ProgressBar.Value = ((float)(CurrentStep) / (float)(NumSteps));
+					m_ProgressBar.Value = (float)CurrentStep / NumSteps;
                 }
             }
 

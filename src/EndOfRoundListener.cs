@@ -15,7 +15,7 @@ public class EndOfRoundListener : PopulationCounter
 	{
 		base.Awake();
 		
-		m_InitialDelay = Mathf.Max( m_InitialDelay, 0.0001f );
+		m_InitialDelay = Mathf.Max( m_InitialDelay, Constants.s_SmallDelta );
 		m_InitialDelayTimer = new Timer( m_InitialDelay, false );
 	}
 	

@@ -56,10 +56,10 @@ public class FidgetingNavMeshAgent : EndGamesSwarmItemBase
 		m_UpdateStateDelegates[(int)UpdateState.Moving] = UpdateStateMoving;
 		m_UpdateStateDelegates[(int)UpdateState.BecomingIdle] = UpdateStateBecomingIdle;
 
-		m_MinIdleDestinationDistance = Mathf.Max(m_MinIdleDestinationDistance, 0.0001f);
+		m_MinIdleDestinationDistance = Mathf.Max(m_MinIdleDestinationDistance, Constants.s_SmallDelta);
 		m_MaxIdleDestinationDistance = Mathf.Max(m_MaxIdleDestinationDistance, m_MinIdleDestinationDistance);
 
-		m_MinBecomingIdleTime = Mathf.Max(m_MinBecomingIdleTime, 0.0001f);
+		m_MinBecomingIdleTime = Mathf.Max(m_MinBecomingIdleTime, Constants.s_SmallDelta);
 		m_MaxBecomingIdleTime = Mathf.Max(m_MaxBecomingIdleTime, m_MinBecomingIdleTime);
 
 		m_BecomingIdleTimer = new Timer(1.0f, true);
@@ -187,8 +187,7 @@ public class FidgetingNavMeshAgent : EndGamesSwarmItemBase
 
 	private bool GetIsMoving()
 	{
-		const bool TrueBool = true;
-		return (m_NavMeshAgent.pathPending || TrueBool == m_NavMeshAgent.hasPath);
+		return (m_NavMeshAgent.pathPending || m_NavMeshAgent.hasPath);
 	}
 
 	private void SetNavMeshAgentDestination(Vector3 Destination)
@@ -199,7 +198,7 @@ public class FidgetingNavMeshAgent : EndGamesSwarmItemBase
 	private void SetIdleDestination()
 	{
 		Vector3 Destination;
-		float Angle = Random.Range(0.0f, 360.0f);
+		float Angle = Random.Range(0.0f, Constants.s_DegreesInCircle);
 		float Distance = Random.Range(m_MinIdleDestinationDistance, m_MaxIdleDestinationDistance);
 		Destination.x = m_Transform.position.x + (Mathf.Cos(Angle) * Distance * transform.localScale.x);
 		Destination.y = m_Transform.position.y;

@@ -138,8 +138,8 @@ public class HealthStats : PopulationCounter
 
 			if (m_PopulationCount > 0)
 			{
-				HealthStats.m_HealthRatio = ((float)GoodPopulationCount / (float)m_PopulationCount);
-				HealthStats.m_UnhealthRatio = ((float)BadPopulationCount / (float)m_PopulationCount);
+				HealthStats.m_HealthRatio = (float)GoodPopulationCount / m_PopulationCount;
+				HealthStats.m_UnhealthRatio = (float)BadPopulationCount / m_PopulationCount;
 				HealthStats.m_Score = Mathf.RoundToInt(HealthStats.m_HealthRatio * 100.0f) * HealthStats.m_BadPopulationDestroyedCount;
 
 				HealthStats.m_HealthRatio = Mathf.RoundToInt(HealthStats.m_HealthRatio * 10000.0f) / 10000.0f;

@@ -24,7 +24,7 @@ public class OffScreenDetector : EndGamesSwarmItemBase
 
 		// The minimum stays positive and the maximum no smaller than it, so Random.Range always
 		// gets a valid range.
-		m_CheckIntervalMin = Mathf.Max(m_CheckIntervalMin, 0.0001f);
+		m_CheckIntervalMin = Mathf.Max(m_CheckIntervalMin, Constants.s_SmallDelta);
 		m_CheckIntervalMax = Mathf.Max(m_CheckIntervalMax, m_CheckIntervalMin);
 		// The length set here is replaced at once by a random one.
 		m_CheckIntervalTimer = new Timer(1.0f, true);

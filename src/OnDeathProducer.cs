@@ -89,9 +89,7 @@ public class OnDeathProducer : EndGamesSwarmItemBase
 	{
 		if (null != m_SpawnablePrefab && m_ProduceCount > 0)
 		{			
-			float	PercentChanceToProduce = m_PercentChanceToProduce;
-			
-			if (Random.Range(0, 100) < PercentChanceToProduce)
+			if (Random.Range(0, 100) < m_PercentChanceToProduce)
 			{
 				int	InstantiateCount = Utilities.GetMaxInstantiateCount(m_SpawnablePrefab.GetEndGamesSwarmItem());
 				

@@ -26,7 +26,7 @@ public class Producer : EndGamesSwarmItemBase
         
         m_Spawnable = gameObject.GetComponent<Spawnable>();
         
-		m_MinProduceInterval = Mathf.Max(m_MinProduceInterval, 0.0001f);
+		m_MinProduceInterval = Mathf.Max(m_MinProduceInterval, Constants.s_SmallDelta);
 		m_MaxProduceInterval = Mathf.Max(m_MinProduceInterval, m_MaxProduceInterval);
         m_ProduceIntervalTimer = new Timer(0, true);
         ResetProduceIntervalTimer();
@@ -184,8 +184,7 @@ public class Producer : EndGamesSwarmItemBase
 	
 	private void ResetProduceIntervalTimer()
 	{
-		float	ProduceInterval = Random.Range(m_MinProduceInterval, m_MaxProduceInterval);
-		m_ProduceIntervalTimer.SetLength(ProduceInterval);
+		m_ProduceIntervalTimer.SetLength(Random.Range(m_MinProduceInterval, m_MaxProduceInterval));
 		m_ProduceIntervalTimer.Reset();
 	}
 	

@@ -21,8 +21,8 @@ public class RandomMaterial : MonoBehaviour
 			return;
 		}
 		
-		Material[]	ma = renderer.materials;
-		ma[_elementNumber] = _materials[index];
-		renderer.materials = ma;
+		Material[]	materials = renderer.materials;
+		materials[_elementNumber] = _materials[index];
+		renderer.materials = materials;
 	}
 }

@@ -32,14 +32,14 @@ public class Retreater : EndGamesSwarmItemBase
 
       #region first usage
       m_Transform = gameObject.transform;
-      m_VisionFrequency = Mathf.Max(m_VisionFrequency, 0.0001f);
+      m_VisionFrequency = Mathf.Max(m_VisionFrequency, Constants.s_SmallDelta);
       m_VisionTimer = new Timer(m_VisionFrequency, false);
       ResetVisionTimerToRandomRemaining();
-      foreach(RetreatInfo tie in m_RetreatInfos)
+      foreach(RetreatInfo retreatInfo in m_RetreatInfos)
       {
-         if(null != tie.m_AttackerPrefab)
+         if(null != retreatInfo.m_AttackerPrefab)
          {
-            m_AttackerLayerMask |= 1 << (tie.m_AttackerPrefab.gameObject.layer & 0x1f);
+            m_AttackerLayerMask |= 1 << retreatInfo.m_AttackerPrefab.gameObject.layer;
          }
       }
       #endregion
@@ -162,7 +162,7 @@ public class Retreater : EndGamesSwarmItemBase
    /// </summary>
    private void ResetVisionTimerToRandomRemaining()
    {
-      m_VisionTimer.SetRemaining(Random.Range(0.0001f, m_VisionFrequency));
+      m_VisionTimer.SetRemaining(Random.Range(Constants.s_SmallDelta, m_VisionFrequency));
    }
 
    /// <summary>
@@ -188,12 +188,12 @@ public class Retreater : EndGamesSwarmItemBase
             PrefabPointer attackerPrefab = attacker.GetEndGamesSwarmItem().GetPrefabPointer();
             if(null != attackerPrefab)
             {
-               foreach(RetreatInfo  x in m_RetreatInfos)
+               foreach(RetreatInfo retreatInfo in m_RetreatInfos)
                {
-                  if(null != x.m_AttackerPrefab)
+                  if(null != retreatInfo.m_AttackerPrefab)
                   {
-                     PrefabPointer unableAttackerPrefab = x.m_AttackerPrefab.GetEndGamesSwarmItem().GetPrefabPointer();
-                     if(null != unableAttackerPrefab && attackerPrefab.Is(unableAttackerPrefab))
+                     PrefabPointer retreatAttackerPrefab = retreatInfo.m_AttackerPrefab.GetEndGamesSwarmItem().GetPrefabPointer();
+                     if(null != retreatAttackerPrefab && attackerPrefab.Is(retreatAttackerPrefab))
                      {
                         return true;
                      }
@@ -237,7 +237,7 @@ public class Retreater : EndGamesSwarmItemBase
                   break;
                }
             }
-            while(++numTries < 32);
+            while(++numTries < Constants.s_SafetyLoopCount);
          }
       }
    }

@@ -36,7 +36,7 @@ public class Spawner : MonoBehaviour
    /// </summary>
    public void Awake()
    {
-      #region fist usage
+      #region first usage
       m_Transform = gameObject.transform;
       m_SphereCollider = gameObject.GetComponent<SphereCollider>();
       m_InitialIsTriggered = m_IsTriggered;
@@ -253,7 +253,7 @@ public class Spawner : MonoBehaviour
       Vector3 SpawnPosition;
 
       // pick posh at random on disc
-      float RandomAngle = Random.Range(0f, 360f);
+      float RandomAngle = Random.Range(0f, Constants.s_DegreesInCircle);
       float RandomRadius = Random.Range(0, m_SphereCollider.radius);
       SpawnPosition.x = m_Transform.position.x + Mathf.Cos(RandomAngle) * RandomRadius * transform.localScale.x;
       SpawnPosition.y = m_Transform.position.y;

@@ -32,7 +32,7 @@ public class TutorialManager : MonoBehaviour
    public IEnumerator Start()
    {
       yield return null; // in case caching happens in frame N+1
-      Invoke("BringInTutorialPanelIfNecessary", 0.0001f); // must be done after extra scenes have loaded
+      Invoke("BringInTutorialPanelIfNecessary", Constants.s_SmallDelta); // must be done after extra scenes have loaded
    }
 
    /// <summary>

@@ -198,12 +198,12 @@ public class WallCoater : EndGamesSwarmItemBase
                         // Vector3.Angle gives an unsigned angle from 0 to 180, so it cannot tell
                         // left from right on its own.
                         float AngleToClosestEdge = Vector3.Angle( NormalizedOffsetToClosestEdge, Vector3.forward );
-                        float RotationCompensationSign = AngleToClosestEdge;
+                        float RotationCompensationAngle = AngleToClosestEdge;
                         // The sign is taken from x: a normal of (1,0,0) gives +90 degrees and
                         // (-1,0,0) gives -90, so the yaw covers the full circle.
                         if ( NormalizedOffsetToClosestEdge.x < 0 )
                         {
-                            RotationCompensationSign = -RotationCompensationSign;
+                            RotationCompensationAngle = -RotationCompensationAngle;
                         }
                         
                         // Make it perform a fabulous animation.
@@ -222,7 +222,7 @@ public class WallCoater : EndGamesSwarmItemBase
 
                                 // Turns around the vertical axis by the signed angle worked out
                                 // above.
-                                NewWallCoatBasicEffect.m_TweenTransform.Rotate( Vector3.up, RotationCompensationSign );
+                                NewWallCoatBasicEffect.m_TweenTransform.Rotate( Vector3.up, RotationCompensationAngle );
                             }
 
                             NewWallCoatBasicEffect.Play( NewSpawnedObject.gameObject );
