@@ -32,7 +32,7 @@ public class Attacker : EndGamesSwarmItemBase
 	private Timer       m_SeekVictimTimer               = null;
 	private Victim      m_TargetedVictim                = null;
 	private Transform   m_TargetedVictimTransform       = null;
-	private LayerMask   m_VictimLayerMask               = ( LayerMask ) 0;
+	private LayerMask   m_VictimLayerMask               = 0;
 
 	public override void Awake()
 	{

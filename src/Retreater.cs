@@ -20,7 +20,7 @@ public class Retreater : EndGamesSwarmItemBase
    public float m_VisionFrequency = 1f;      ///<summary>The instance's vision look-for-attackers overlap casting interval; managed by editor unserialization</summary>
    private bool m_IsPaused;                     ///<summary>Keeps track of whether the world is paused</summary>
    private Timer m_VisionTimer;                 ///<summary>Used to track vision time</summary>
-   private LayerMask m_AttackerLayerMask = (LayerMask)0; ///<summary>The instance's attacker layer mask</summary>
+   private LayerMask m_AttackerLayerMask = 0; ///<summary>The instance's attacker layer mask</summary>
 
    #region overridden methods
    /// <summary>
