@@ -130,7 +130,7 @@ public class AudioControlPanel : MonoBehaviour
     // skipped.
     if (null != m_MuteMusicToggleButton)
     {
-      ((AutoSpriteControlBase)m_MuteMusicToggleButton).Hide(DoHide);
+      m_MuteMusicToggleButton.Hide(DoHide);
     }
 
     if (null != m_MuteMusicSpriteText)

@@ -27,7 +27,7 @@ public delegate void Callback< Type1, Type2, Type3, Type4, Type5 >( ref Type1 Ar
 public static class Constants
 {
 	/// <summary>
-	/// Shared by other code; it has no meaning inside this class.
+	/// The most times a loop that picks at random goes round before it gives up.
 	/// </summary>
 	public const int s_SafetyLoopCount      = 32;
 	
@@ -63,7 +63,7 @@ public static class Constants
     public const int    s_MaxRGBA               = 255;
     
     /// <summary>
-    /// An integer constant with no use in this class.
+    /// The squared distance from the main camera within which an effect plays for a perspective camera.
     /// </summary>
     public const int    s_CullDistance          = 100000;
 }

@@ -83,8 +83,7 @@ partial class SocialNetworkInterface : MonoBehaviour
 
             if(Application.platform == RuntimePlatform.Android)
             {
-				string result = FacebookAndroid.getSessionToken();
-				return result;
+				return FacebookAndroid.getSessionToken();
             }
 
 			return string.Empty;

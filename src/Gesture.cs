@@ -17,7 +17,7 @@ public class Gesture : MonoBehaviour
 	public Color m_LineRendererStartColor = Color.white;
 	public Color m_LineRendererEndColor = Color.white;
 
-	public int m_Alpha = 255; //0 to 255
+	public int m_Alpha = Constants.s_MaxRGBA; //0 to 255
 	public float m_Size = 1.0f;
 
 	public float m_AutoEndTime = 1.0f;	//Determines the amount of time until the gesture automatically completes
@@ -41,10 +41,10 @@ public class Gesture : MonoBehaviour
 		ShowGameObject(m_BeginMarker, false);
 
 		//Start the timers up
-		m_AutoEndTime = Mathf.Max(m_AutoEndTime, 0.0001f);
+		m_AutoEndTime = Mathf.Max(m_AutoEndTime, Constants.s_SmallDelta);
 		m_AutoEndTimer = new Timer(m_AutoEndTime, true);
 
-		m_DyingTime = Mathf.Max(m_DyingTime, 0.0001f);
+		m_DyingTime = Mathf.Max(m_DyingTime, Constants.s_SmallDelta);
 		m_DyingTimer = new Timer(m_DyingTime, true);
 
 		//Assume the begin marker and the path all have a singular radius.

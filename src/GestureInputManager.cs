@@ -152,7 +152,7 @@ public class GestureInputManager : MonoBehaviour
 		LayerMask ControlLayers = m_ControlLayers;
 		Vector3 Position = GestureInstance.GetBeginPoint();
 		List<Vector3> GesturePoints = GestureInstance.GetPathPoints();
-		float SquaredRadius = GestureInstance.GetBeginRadius();
-		Messenger<LayerMask, Vector3, List<Vector3>, float>.BroadcastToAllListeners("SetNavMeshAgentsInLayersDestinationsIfWithinRadius", ref ControlLayers, ref Position, ref GesturePoints, ref SquaredRadius);
+		float Radius = GestureInstance.GetBeginRadius();
+		Messenger<LayerMask, Vector3, List<Vector3>, float>.BroadcastToAllListeners("SetNavMeshAgentsInLayersDestinationsIfWithinRadius", ref ControlLayers, ref Position, ref GesturePoints, ref Radius);
 	}
 }

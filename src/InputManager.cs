@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class InputManager : MonoBehaviour
 {
-	public LayerMask m_ControlLayers = (LayerMask) (-1);
+	public LayerMask m_ControlLayers = -1;
 	public float m_SignalRadius = -1.0f;
 	public int m_MouseButtonToUse;
 	public LayerMask m_MouseCollisionLayerMask;
@@ -26,7 +26,7 @@ public class InputManager : MonoBehaviour
 			m_SignalRadius = -1.0f;
 		}
 
-		m_InputSampleInterval = Mathf.Max(m_InputSampleInterval, 0.0001f);
+		m_InputSampleInterval = Mathf.Max(m_InputSampleInterval, Constants.s_SmallDelta);
 		m_InputSampleTimer = new Timer(m_InputSampleInterval, true);
 	}
 

@@ -19,9 +19,9 @@ public class PatientData : ISerializable
 	
 	// Serialized variables
 	
-	public string 	m_Name 			= "Unknown";
+	public string 	m_Name 			= GameConstants.s_UnknownString;
 	public DateTime m_DateOfBirth 	= GameConstants.s_UnknownDate;
-	public string 	m_Gender		= "Unknown";
+	public string 	m_Gender		= GameConstants.s_UnknownString;
 	public string	m_PhotoURL		= string.Empty;
 	public long		m_FacebookID	= -1L;
 	
@@ -29,9 +29,9 @@ public class PatientData : ISerializable
 	
 	public PatientData()
 	{
-		m_Name 				= "Unknown";
+		m_Name 				= GameConstants.s_UnknownString;
 		m_DateOfBirth 		= GameConstants.s_UnknownDate;
-		m_Gender			= "Unknown";
+		m_Gender			= GameConstants.s_UnknownString;
 		m_PhotoURL			= string.Empty;
 		m_FacebookID		= -1L;
 	}
@@ -74,7 +74,7 @@ public class PatientData : ISerializable
 			}
 			catch (Exception)
 			{
-				m_Name = "Unknown";
+				m_Name = GameConstants.s_UnknownString;
 			}
 		
 			try
@@ -92,7 +92,7 @@ public class PatientData : ISerializable
 			}
 			catch (Exception)
 			{
-				m_Gender = "Unknown";
+				m_Gender = GameConstants.s_UnknownString;
 			}
 			
 			try

@@ -12,7 +12,7 @@ public class PatientDatas : MonoBehaviour
 	protected bool	m_AreMessageHandlersRegistered = false;
 	
 	private bool			m_IsNew			= false;
-	private PatientData[]	m_PatientDatas	= new PatientData[4];
+	private PatientData[]	m_PatientDatas	= new PatientData[GameConstants.s_NumPatients];
 	
 	// Static odds and ends
 	
@@ -84,7 +84,7 @@ public class PatientDatas : MonoBehaviour
 		
 	protected virtual void LoadPatientDatas()
 	{
-		for (int Index = 0; Index < 4; ++Index)
+		for (int Index = 0; Index < GameConstants.s_NumPatients; ++Index)
 		{
 			m_PatientDatas[Index] = Utilities.Load<PatientData>(PatientData.s_PreferencesKey + Index.ToString());
 			if (null == m_PatientDatas[Index])
@@ -101,7 +101,7 @@ public class PatientDatas : MonoBehaviour
 	
 	protected virtual void SavePatientDatas()
 	{
-		for (int Index = 0; Index < 4; ++Index)
+		for (int Index = 0; Index < GameConstants.s_NumPatients; ++Index)
 		{
 			Utilities.Save<PatientData>(PatientData.s_PreferencesKey + Index.ToString(), m_PatientDatas[Index]);
 		}
@@ -129,7 +129,7 @@ public class PatientDatas : MonoBehaviour
 	
 	private void OnGetPatientData(ref int PatientIndex, ref PatientData PatientData)
 	{
-		if (PatientIndex >= 0 && PatientIndex < 4)
+		if (PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients)
 		{
 			PatientData = m_PatientDatas[PatientIndex];
 		}
@@ -137,7 +137,7 @@ public class PatientDatas : MonoBehaviour
 	
 	private void OnSetPatientData(ref int PatientIndex, ref PatientData PatientData)
 	{
-		if (PatientIndex >= 0 && PatientIndex < 4 && PatientData != null)
+		if (PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients && PatientData != null)
 		{
 			m_PatientDatas[PatientIndex] = PatientData;
 		}

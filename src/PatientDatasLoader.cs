@@ -10,7 +10,7 @@ public class PatientDatasLoader : MonoBehaviour
 		public string m_Gender		= "male";
 	}	
 	
-	public InitialPatientData[]	m_InitialPatientDatas = new InitialPatientData[4];
+	public InitialPatientData[]	m_InitialPatientDatas = new InitialPatientData[GameConstants.s_NumPatients];
 	
 	// Methods
 	
@@ -22,7 +22,7 @@ public class PatientDatasLoader : MonoBehaviour
 			
 		if (IsNew)
 		{
-			for (int Index = 0; Index < 4; ++Index)
+			for (int Index = 0; Index < GameConstants.s_NumPatients; ++Index)
 			{
 				AddInitialPatientData(Index, m_InitialPatientDatas[Index]);
 			}

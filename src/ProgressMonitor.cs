@@ -11,7 +11,7 @@ public class ProgressMonitor : MonoBehaviour
     // message methods
     public void Awake()
     {
-        m_UpdateInterval = Mathf.Max(m_UpdateInterval, 0.0001f);
+        m_UpdateInterval = Mathf.Max(m_UpdateInterval, Constants.s_SmallDelta);
         m_UpdateIntervalTimer = new Timer(m_UpdateInterval, false);
     }
     public void Update()

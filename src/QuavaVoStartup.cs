@@ -52,7 +52,7 @@ public class QuavaVoStartup : MonoBehaviour
 	
 	IEnumerator StartDelay()
 	{
-		yield return new WaitForSeconds( (float)m_MinimumDelay );
+		yield return new WaitForSeconds( m_MinimumDelay );
 		
 		Debug.Log ("delay elapsed");
 		

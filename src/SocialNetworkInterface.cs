@@ -256,8 +256,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
             return;
         }
         
-        long id = -1;
-        id = long.Parse(hash["id"] as string);
+        long id = long.Parse(hash["id"] as string);
         
         string birthday = string.Empty;
         
@@ -328,9 +327,7 @@ public partial class SocialNetworkInterface : MonoBehaviour
             return;
         }
 		
-		bool loggedIn = false;
-		
-		loggedIn = TwitterAndroid.isLoggedIn();
+		bool loggedIn = TwitterAndroid.isLoggedIn();
 		
 		if(!loggedIn)
 		{
@@ -587,30 +584,30 @@ public partial class SocialNetworkInterface : MonoBehaviour
     
     private static string ParseStringForUnicodeTags(string text)
     {
-        int ci0 = text.IndexOf("&#", StringComparison.Ordinal);
+        int tagStart = text.IndexOf("&#", StringComparison.Ordinal);
         
-        if(ci0 < 0 || (ci0 >= text.Length - 1) || text[ci0 + 1] != '#')
+        if(tagStart < 0 || (tagStart >= text.Length - 1) || text[tagStart + 1] != '#')
         {
             return text;
         }
         
-        int ci1 = text.IndexOf(';', ci0 + 1);
-        if(ci1 < 0) { return text; }
+        int tagEnd = text.IndexOf(';', tagStart + 1);
+        if(tagEnd < 0) { return text; }
 
-        NumberStyles nst = NumberStyles.Number;
-        string tag = text.Substring(ci0, ci1 - ci0 + 1);
+        NumberStyles numberStyle = NumberStyles.Number;
+        string tag = text.Substring(tagStart, tagEnd - tagStart + 1);
         string sub = tag.Substring(2, tag.Length - 3);
         
         // Check for hexadecimals '&#xxxx;'
         if(sub.Length > 0 && sub.ToLower()[0] == 'x')
         {
-            nst = NumberStyles.HexNumber;
+            numberStyle = NumberStyles.HexNumber;
             sub = sub.Substring(1);
         }
         
         try
         {
-            int num = int.Parse(sub, nst);
+            int num = int.Parse(sub, numberStyle);
             text = text.Replace(tag, "" + (char)num);
         }
         catch(Exception)
@@ -636,34 +633,34 @@ public partial class SocialNetworkInterface : MonoBehaviour
 #region XML Parser Methods
     private static Hashtable LoadWallPostData(string Text)
     {
-        Hashtable HT = new Hashtable();
+        Hashtable Posts = new Hashtable();
         
-        XMLParser P = new XMLParser();
-        XMLNode root = P.Parse(Text);
+        XMLParser Parser = new XMLParser();
+        XMLNode root = Parser.Parse(Text);
         
         if(root != null)
         {
-            XMLNodeList nl = root.GetNodeList("xml>0>WallPosts>0>WallPost");
+            XMLNodeList postNodes = root.GetNodeList("xml>0>WallPosts>0>WallPost");
             
-            if(nl != null)
+            if(postNodes != null)
             {
-                for(int i = 0; i < nl.Count; i++)
+                for(int i = 0; i < postNodes.Count; i++)
                 {
-                    XMLNode n =(XMLNode)nl[i];
+                    XMLNode postNode =(XMLNode)postNodes[i];
             
-                    WallPost TX = new WallPost();
-                    TX.ID = n.GetValueAsInt("id>0>_text");
-                    TX.Title = n.GetValue("title>0>_text");
-                    TX.Caption = n.GetValue("caption>0>_text");
-                    TX.Link = n.GetValue("link>0>_text");
-                    TX.Img = n.GetValue("img>0>_text");
+                    WallPost Post = new WallPost();
+                    Post.ID = postNode.GetValueAsInt("id>0>_text");
+                    Post.Title = postNode.GetValue("title>0>_text");
+                    Post.Caption = postNode.GetValue("caption>0>_text");
+                    Post.Link = postNode.GetValue("link>0>_text");
+                    Post.Img = postNode.GetValue("img>0>_text");
 
-                    HT.Add(TX.ID, TX);
+                    Posts.Add(Post.ID, Post);
                 }   
             }
         }
         
-        return HT;
+        return Posts;
     }
 #endregion
 }

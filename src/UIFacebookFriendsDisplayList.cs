@@ -353,7 +353,7 @@ public class UIFacebookFriendsDisplayList : MonoBehaviour
 	{
 		PatientData newPatientData	= new PatientData();
 		
-		newPatientData.m_Name			= (String.IsNullOrEmpty(m_SelectedFacebookFriendData.Name)) ? ("Unknown") : (m_SelectedFacebookFriendData.Name);
+		newPatientData.m_Name			= (String.IsNullOrEmpty(m_SelectedFacebookFriendData.Name)) ? (GameConstants.s_UnknownString) : (m_SelectedFacebookFriendData.Name);
 		
 		if((String.IsNullOrEmpty(FriendBirthday)) ||
 			(DateTime.TryParse(FriendBirthday, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out newPatientData.m_DateOfBirth) == false))
@@ -361,7 +361,7 @@ public class UIFacebookFriendsDisplayList : MonoBehaviour
 			newPatientData.m_DateOfBirth	= GameConstants.s_UnknownDate;
 		}
 		
-		newPatientData.m_Gender			= (String.IsNullOrEmpty(FriendGender)) ? ("Unknown") : (FriendGender);
+		newPatientData.m_Gender			= (String.IsNullOrEmpty(FriendGender)) ? (GameConstants.s_UnknownString) : (FriendGender);
 		newPatientData.m_PhotoURL		= SocialNetworkInterface.Facebook_GetFriendProfilePictureURL(m_SelectedFacebookFriendData);
 		newPatientData.m_FacebookID		= m_SelectedFacebookFriendData.ID;
 		
@@ -370,7 +370,7 @@ public class UIFacebookFriendsDisplayList : MonoBehaviour
 		Messenger<int, PatientData>.Broadcast(PatientDatas.GetPatientDatasGameObject(), "SetPatientData", ref patientIndex, ref newPatientData);
 		
 		// Set the organs to start with the worst health stat.
-		for(int organIndex = 0; organIndex < 4; ++organIndex)
+		for(int organIndex = 0; organIndex < GameConstants.s_NumOrgans; ++organIndex)
 		{
 			EndGamesAPIUtilities.SetOptionProgress(GameConstants.s_PatientOrganHealthOptionIDs[patientIndex, organIndex], 0.0f);
 		}

@@ -41,7 +41,7 @@ public class UIPatientDisplay : MonoBehaviour
 	public void Populate(int PatientIndex, PatientData CurrentPatientData)
 	{
 		if((PatientIndex >= 0) &&
-		   (PatientIndex < 4))
+		   (PatientIndex < GameConstants.s_NumPatients))
 		{
 			m_PatientIndex					= PatientIndex;
 
@@ -53,7 +53,7 @@ public class UIPatientDisplay : MonoBehaviour
 				{
 					if(string.IsNullOrEmpty(CurrentPatientData.m_Name))
 					{
-						m_NameSpriteText.Text			= "Unknown";
+						m_NameSpriteText.Text			= GameConstants.s_UnknownString;
 					}
 					else
 					{
@@ -65,7 +65,7 @@ public class UIPatientDisplay : MonoBehaviour
 				{
 					if(GameConstants.s_UnknownDate == CurrentPatientData.m_DateOfBirth)
 					{
-						m_DateOfBirthSpriteText.Text	= "Unknown";
+						m_DateOfBirthSpriteText.Text	= GameConstants.s_UnknownString;
 					}
 					else
 					{
@@ -78,7 +78,7 @@ public class UIPatientDisplay : MonoBehaviour
 				{
 					if(string.IsNullOrEmpty(CurrentPatientData.m_Gender))
 					{
-						m_GenderSpriteText.Text			= "Unknown";
+						m_GenderSpriteText.Text			= GameConstants.s_UnknownString;
 					}
 					else
 					{
@@ -154,9 +154,9 @@ public class UIPatientDisplay : MonoBehaviour
 	
 	private void GetPatientOrganHealthRatios(out float[] PatientOrganHealthRatios)
 	{
-		PatientOrganHealthRatios	= new float[4];
+		PatientOrganHealthRatios	= new float[GameConstants.s_NumOrgans];
 		
-		for(int organIndex = 0; organIndex < 4; ++organIndex)
+		for(int organIndex = 0; organIndex < GameConstants.s_NumOrgans; ++organIndex)
 		{
 			EndGamesAPIModels.Option	currentPatientOrganHealthOption;
 			
@@ -192,7 +192,7 @@ public class UIPatientDisplay : MonoBehaviour
 	
 	private Color GetPatientOrganHealthColor(GameConstants.EOrganIndex OrganIndex)
 	{
-		if((int)OrganIndex < 4)
+		if((int)OrganIndex < GameConstants.s_NumOrgans)
 		{
 			GameConstants.EOrganHealth	patientOrganHealth		= GetPatientOrganHealth(OrganIndex);
 		

@@ -27,7 +27,7 @@ public class UIPatientDisplayList : MonoBehaviour
     public Texture2D           m_LoadingTexture        = null;
 
     private UIScrollList       m_ScrollList = null;
-    private PatientData[]      m_PhotoPatientDatas = new PatientData[4];   // whose photo each row shows or awaits
+    private PatientData[]      m_PhotoPatientDatas = new PatientData[GameConstants.s_NumPatients];   // whose photo each row shows or awaits
 
     ////////////////////////////////////////////////////////////////////////
     // Functions
@@ -60,7 +60,7 @@ public class UIPatientDisplayList : MonoBehaviour
     {
         // Only indices 0 to 3 have rows, matching the cap in BuildList, so other indices are
         // ignored.
-        if ( PatientIndex >= 0 && PatientIndex < 4 )
+        if ( PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients )
         {
             PatientData TargetPatientData = null;
             // The patient data comes back through the ref argument and stays null if no listener
@@ -79,7 +79,7 @@ public class UIPatientDisplayList : MonoBehaviour
     private UIPatientDisplay GetPatientDisplay( int PatientIndex )
     {
         // Works only because BuildList adds rows in patient order, so list item N shows patient N.
-        return ( PatientIndex >= 0 && PatientIndex < 4 ) ? m_ScrollList.GetItem( PatientIndex ).gameObject.GetComponent<UIPatientDisplay>() : null;
+        return ( PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients ) ? m_ScrollList.GetItem( PatientIndex ).gameObject.GetComponent<UIPatientDisplay>() : null;
     }
 
     private void GetPatientData( int PatientIndex, ref PatientData RetrievedPatientData )
@@ -110,7 +110,7 @@ public class UIPatientDisplayList : MonoBehaviour
     
     private void ApplyPatientPhotoTexture( int PatientIndex, Texture2D PhotoTexture )
     {
-        if ( PatientIndex >= 0 && PatientIndex < 4 )
+        if ( PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients )
         {
             UIPatientDisplay TargetPatientDisplay = GetPatientDisplay( PatientIndex );
 	        // A missing texture leaves the current photo unchanged.
@@ -133,11 +133,11 @@ public class UIPatientDisplayList : MonoBehaviour
 	                if ( PhotoTexture.width > PhotoTexture.height )
 	                {
 	                    SpriteWidth = m_PatientPhotoSideSize;
-	                    SpriteHeight = m_PatientPhotoSideSize * ( ( float )PhotoTexture.height / ( float )PhotoTexture.width );
+	                    SpriteHeight = m_PatientPhotoSideSize * ( ( float )PhotoTexture.height / PhotoTexture.width );
 	                }
 	                else
 	                {
-	                    SpriteWidth = m_PatientPhotoSideSize * ( ( float )PhotoTexture.width / ( float )PhotoTexture.height );
+	                    SpriteWidth = m_PatientPhotoSideSize * ( ( float )PhotoTexture.width / PhotoTexture.height );
 	                    SpriteHeight = m_PatientPhotoSideSize;
 	                }
 	                
@@ -207,7 +207,7 @@ public class UIPatientDisplayList : MonoBehaviour
         {
             // At most four rows are built: seven patients give rows 0 to 3, and two patients give
             // rows 0 and 1.
-            int NumDisplaysToShow = Mathf.Min( PatientDatas.Count, 4 );
+            int NumDisplaysToShow = Mathf.Min( PatientDatas.Count, GameConstants.s_NumPatients );
             for ( int DisplayIndex = 0 ; DisplayIndex < NumDisplaysToShow ; ++ DisplayIndex )
             {
                 UIPatientDisplay NewPatientDisplay = AddPatientDisplay();

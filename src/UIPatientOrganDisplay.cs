@@ -38,7 +38,7 @@ public class UIPatientOrganDisplay : MonoBehaviour
     {
         // An out-of-range index keeps the value from the previous Populate call instead of
         // overwriting it.
-        if ( PatientIndex >= 0 && PatientIndex < 4 )
+        if ( PatientIndex >= 0 && PatientIndex < GameConstants.s_NumPatients )
         {
             m_PatientIndex = PatientIndex;
         }

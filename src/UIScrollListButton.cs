@@ -54,7 +54,7 @@ public class UIScrollListButton : MonoBehaviour
         
         // Keeps the scroll time above zero, so a zero or negative time set in the editor becomes
         // 0.0001 seconds.
-        m_ScrollTime = Mathf.Max( m_ScrollTime, 0.0001f );
+        m_ScrollTime = Mathf.Max( m_ScrollTime, Constants.s_SmallDelta );
     }
     
     public IEnumerator Start()

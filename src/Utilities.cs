@@ -183,7 +183,7 @@ public static class Utilities
 	/// </summary>
 	public static float ColorRGBAToScalar(int Value)
 	{
-		return (float)Mathf.Clamp(Value, Constants.s_MinRGBA, Constants.s_MaxRGBA) / (float)Constants.s_MaxRGBA;
+		return (float)Mathf.Clamp(Value, Constants.s_MinRGBA, Constants.s_MaxRGBA) / Constants.s_MaxRGBA;
 	}
 
 	////////////////////////////////////////////////////////////////////////
