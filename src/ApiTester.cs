@@ -29,9 +29,9 @@ public class ApiTester : MonoBehaviour {
 		
 		/***************** SET OPTIONS *****************/
 				float value = UserOption.s_ProgressPurchased;
-		int type = 0;
+		int parentOptionID = 0;
 		Messenger<int, int, float>
-			.BroadcastToAllListeners("EndAPI:SetOption", ref id, ref type, ref value);
+			.BroadcastToAllListeners("EndAPI:SetOption", ref id, ref parentOptionID, ref value);
 	
 		
 		
@@ -45,10 +45,10 @@ public class ApiTester : MonoBehaviour {
 		}
 		
 		/***************** HAS OPTIONS *****************/
-				bool outBool = false;
+				bool hasOption = false;
 		Messenger<int, bool>
-			.BroadcastToAllListeners("EndAPI:HasOption", ref id, ref outBool);
+			.BroadcastToAllListeners("EndAPI:HasOption", ref id, ref hasOption);
 		
-		Debug.Log("Has Option: " + outBool);
+		Debug.Log("Has Option: " + hasOption);
 	}
 }

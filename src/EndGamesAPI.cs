@@ -918,9 +918,9 @@ public class EndGamesAPI : MonoBehaviour
 	#endregion
 	
 	#region "report scores"
-	void OnReportScore (ref int id, ref float score, ref string data, ref string platformID)
+	void OnReportScore (ref int id, ref float score, ref string data, ref string facebookToken)
 	{
-		StartCoroutine(ReportScore(id, score, data, platformID));
+		StartCoroutine(ReportScore(id, score, data, facebookToken));
 	}
 	
 	IEnumerator ReportScore(int id, float score, string data, string facebookToken)

@@ -138,8 +138,8 @@ public static class EndGamesAPIUtilities
 		
 		if( null != Option )
 		{
-			int OptionValueID = -1;
-			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			int ParentOptionID = -1;
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref ParentOptionID, ref OptionProgress );
 			Messenger<int, float>.BroadcastToAllListeners( "OptionProgressSet", ref OptionID, ref OptionProgress );
 		}
 	}
@@ -151,10 +151,10 @@ public static class EndGamesAPIUtilities
 		
 		if( null != Option )
 		{
-			int OptionValueID = -1;
+			int ParentOptionID = -1;
 			float OptionProgress = EndGamesAPIModels.UserOption.s_ProgressPurchased;
 			
-			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref ParentOptionID, ref OptionProgress );
 			
 			int OptionCount = Option.UserValues.Count;
 			Messenger<int, int>.BroadcastToAllListeners( "OptionCountIncremented", ref OptionID, ref OptionCount );
@@ -168,10 +168,10 @@ public static class EndGamesAPIUtilities
 		
 		if( null != Option )
 		{
-			int OptionValueID = -1;
+			int ParentOptionID = -1;
 			float OptionProgress = EndGamesAPIModels.UserOption.s_ProgressUsed;
 			
-			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref OptionValueID, ref OptionProgress );
+			Messenger<int, int, float>.BroadcastToAllListeners( "EndAPI:SetOption", ref OptionID, ref ParentOptionID, ref OptionProgress );
 			
 			int OptionCount = Option.UserValues.Count;
 			Messenger<int, int>.BroadcastToAllListeners( "OptionCountDecremented", ref OptionID, ref OptionCount );
