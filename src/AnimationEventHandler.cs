@@ -57,12 +57,12 @@ public class AnimationEventHandler : MonoBehaviour
     if (null == go)  
       return;
     
-    BasicEffect be = go.GetComponent<BasicEffect>();
+    BasicEffect effect = go.GetComponent<BasicEffect>();
     
-    if (null == be)  
+    if (null == effect)  
       return;
     
     // This gameObject is passed as the parent for placing the effect.
-    BasicEffect.PlayEffect(gameObject, be);
+    BasicEffect.PlayEffect(gameObject, effect);
   }
 }
